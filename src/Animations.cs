@@ -1,0 +1,57 @@
+using UnityEngine;
+
+public class Animations : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject headIK;
+
+    [SerializeField]
+    private ZombieHead headFake;
+
+    private int isRun = Animator.StringToHash("Run");
+    private int isWalk = Animator.StringToHash("Walk");
+    private Animator controller;
+    private bool lastRunState;
+
+    private void Awake()
+    {
+        controller = GetComponentInChildren<Animator>();
+    }
+
+    public void Run(bool state)
+    {
+        controller.SetBool(isRun, state);
+    }
+
+    public void Walk(bool state)
+    {
+        controller.SetBool(isWalk, state);
+    }
+
+    public void PullHead(GameObject launchedObject)
+    {
+        headIK.SetActive(false);
+        headFake.Launch(launchedObject);
+    }
+    
+    /// <summary>
+    /// Sends only when the value changes, so repeated calls do not flood the network.
+    /// </summary>
+    public void RunRpc(bool run)
+    {
+        if (lastRunState == run)
+        {
+            return;
+        }
+        
+        lastRunState = run;
+        RunServerRpc(run);
+    }
+
+    [Unity.Netcode.Rpc(Unity.Netcode.SendTo.Server)]
+    private void RunServerRpc(bool run)
+    {
+        NetLogger.Log($"RunServerRpc : ", color:"green");
+        controller.SetBool(isRun, run);
+    }
+}
