@@ -43,7 +43,7 @@ public class Mushroom : MonoBehaviour
             if (collider.CompareTag("Snow"))
             {
                 // The sibling index identifies the snow tile to the map.
-                MapController.Instance.OpenSnow(collider.transform.GetSiblingIndex());
+                NetMapController.Instance.OpenSnow(collider.transform.GetSiblingIndex());
                 scan = true;
             }
             else if (collider.TryGetComponent(out IState obj))

@@ -24,6 +24,11 @@ public class NetMapController : NetworkBehaviour
     private GridGenerator gridGenerator;
     UnitType[] mapUnits;
     int objectCounter = 0;
+    private readonly HashSet<int> takenCells = new HashSet<int>();
+
+    // Snow tiles still standing: a dug tile's collider goes off at once, before it sinks.
+    public int BoxOnMap => transform.Cast<Transform>().Count(t => t.gameObject.activeSelf && t.GetComponent<Collider>().enabled);
+    public int TotalBoxes { get; private set; }
 
     private void Awake()
     {
@@ -50,6 +55,7 @@ public class NetMapController : NetworkBehaviour
             FillData();
             ClearSnowOnRespawnPoints();
         }
+        TotalBoxes = BoxOnMap;
     }
 
     public override void OnNetworkDespawn()
@@ -110,6 +116,7 @@ public class NetMapController : NetworkBehaviour
         if (clientId == NetworkManager.Singleton.LocalClientId)
         {
             gridGenerator.GenerateCustomGrid(mapData);
+            TotalBoxes = BoxOnMap;
         }
     }
     
@@ -152,7 +159,7 @@ public class NetMapController : NetworkBehaviour
         {
             int randomPos = Random.Range(0, total);
             // Pick random positions until an Empty unit cell is selected
-            while (mapUnits[randomPos] != UnitType.Empty)
+            while (mapUnits[randomPos] != UnitType.None)
             {
                 randomPos = Random.Range(0, total);
             }
@@ -170,6 +177,20 @@ public class NetMapController : NetworkBehaviour
         }
     }
 
+    // Ground position of a random cell that hides no unit; a taken cell is not given again.
+    public Vector3 GetFreeIndex(bool take)
+    {
+        var free = Enumerable.Range(0, mapUnits.Length).Where(i => mapUnits[i] == UnitType.None && !takenCells.Contains(i)).ToList();
+        int index = free[Random.Range(0, free.Count)];
+        if (take)
+        {
+            takenCells.Add(index);
+        }
+        var pos = transform.GetChild(index).position;
+        pos.y = 0;
+        return pos;
+    }
+
     public void OpenSnow(int index)
     {
         Transform trans = transform.GetChild(index);
@@ -178,7 +199,7 @@ public class NetMapController : NetworkBehaviour
         {
             bMap[index] = false;
             var key = mapUnits[index];
-            if (key == UnitType.Empty)
+            if (key == UnitType.None)
             {
                 return;
             }

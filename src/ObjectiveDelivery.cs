@@ -34,7 +34,7 @@ public class ObjectiveDelivery : MonoBehaviour
     {
         objective = Instantiate(objectivePrefab);
         // The pickup spawns at a free map point; the target is placed separately on first pickup.
-        Vector3 point = MapController.Instance.GetFreeIndex(true);
+        Vector3 point = NetMapController.Instance.GetFreeIndex(true);
         objective.transform.position = point;        
     }
     
@@ -48,7 +48,7 @@ public class ObjectiveDelivery : MonoBehaviour
         }
         
         target = Instantiate(targetObjectivePrefab);
-        Vector3 point = MapController.Instance.GetFreeIndex(true);
+        Vector3 point = NetMapController.Instance.GetFreeIndex(true);
         target.transform.position = point;       
     }
     

@@ -20,8 +20,8 @@ public class ObjectiveDestroyBoxes : MonoBehaviour
     /// </summary>
     private void OnSnowDestroyed(int index, int playerNum)
     {
-        int leftBoxes = MapController.Instance.BoxOnMap;
-        int totalBoxes = MapController.Instance.TotalBoxes;
+        int leftBoxes = NetMapController.Instance.BoxOnMap;
+        int totalBoxes = NetMapController.Instance.TotalBoxes;
         float progress = 1 - ((float)leftBoxes / totalBoxes);
         Events.ObjectiveProgress?.Invoke(ObjectiveType.BreakAllBoxes, progress);
 

@@ -29,7 +29,7 @@ public class PlayerController : MonoBehaviour, IState, IPlayer
     private GameObject renderers;
     private float deadTimeout = 0f;
     private Animations animations;
-    private AbilityInteract interact;
+    private NetInteract interact;
 
     void Start()
     {
@@ -45,7 +45,7 @@ public class PlayerController : MonoBehaviour, IState, IPlayer
         animations = GetComponentInChildren<Animations>();
         controller = GetComponent<CharacterController>();
         rb = GetComponentInChildren<Rigidbody>();
-        interact = GetComponentInChildren<AbilityInteract>();
+        interact = GetComponentInChildren<NetInteract>();
         // The first child is treated as the visual root; it blinks while frozen and is reset on
         // respawn.
         renderers = transform.GetChild(0).gameObject;

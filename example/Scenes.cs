@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>The scenes the start can build, by name, as a scene file and its prefabs would hold them.</summary>
+public static class Scenes
+{
+    private static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>
+    {
+        ["empty"] = () => { },
+    };
+
+    public static IEnumerable<string> Names => s_Scenes.Keys;
+
+    public static bool Build(string name)
+    {
+        if (!s_Scenes.TryGetValue(name, out var build))
+        {
+            return false;
+        }
+        Engine.Reset();
+        Engine.Load(build);
+        return true;
+    }
+}

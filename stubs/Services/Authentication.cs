@@ -1,0 +1,92 @@
+// Stand-in for Unity Gaming Services (Unity.Services.Authentication: anonymous sign-in): not the real library.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Unity.Services.Core;
+using UnityEngine;
+
+namespace Unity.Services.Authentication
+{
+    public class AuthenticationService
+    {
+        private const string DefaultProfile = "default";
+
+        private static AuthenticationService instance;
+
+        // Times each profile's stored credentials were cleared: a cleared profile signs in as a new player.
+        private readonly Dictionary<string, int> clearedCredentials = new Dictionary<string, int>();
+
+        static AuthenticationService()
+        {
+            Engine.Resetting += () => instance = null;
+        }
+
+        public static AuthenticationService Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new AuthenticationService();
+                }
+                return instance;
+            }
+        }
+
+        public string Profile { get; private set; } = DefaultProfile;
+        public string PlayerId { get; private set; }
+        public bool IsSignedIn => PlayerId != null;
+
+        internal void UseProfile(string profile)
+        {
+            Profile = string.IsNullOrEmpty(profile) ? DefaultProfile : profile;
+        }
+
+        // The player id is derived from the profile, so the same profile signs in as the same player.
+        public Task SignInAnonymouslyAsync()
+        {
+            if (UnityServices.State != ServicesInitializationState.Initialized)
+            {
+                throw new InvalidOperationException("Unity Services must be initialized before signing in.");
+            }
+            if (IsSignedIn)
+            {
+                throw new InvalidOperationException("The player is already signed in.");
+            }
+            clearedCredentials.TryGetValue(Profile, out int generation);
+            PlayerId = MakePlayerId(Profile + "#" + generation);
+            return Task.CompletedTask;
+        }
+
+        public void SignOut(bool clearCredentials)
+        {
+            PlayerId = null;
+            if (clearCredentials)
+            {
+                clearedCredentials.TryGetValue(Profile, out int generation);
+                clearedCredentials[Profile] = generation + 1;
+            }
+        }
+
+        public void SwitchProfile(string profile)
+        {
+            if (IsSignedIn)
+            {
+                throw new InvalidOperationException("Sign out before switching profile.");
+            }
+            UseProfile(profile);
+        }
+
+        // A stable hash (64-bit FNV-1a), the same in every run, unlike string.GetHashCode.
+        private static string MakePlayerId(string seed)
+        {
+            ulong hash = 14695981039346656037UL;
+            foreach (char c in seed)
+            {
+                hash ^= c;
+                hash *= 1099511628211UL;
+            }
+            return hash.ToString("x16");
+        }
+    }
+}

@@ -1,0 +1,225 @@
+// Stand-in for Unity Gaming Services (Unity.Services.Lobbies: lobbies kept in a list): not the real library.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Unity.Services.Authentication;
+using Unity.Services.Lobbies.Models;
+using UnityEngine;
+
+namespace Unity.Services.Lobbies
+{
+    public class CreateLobbyOptions
+    {
+        public bool? IsPrivate { get; set; }
+        public Player Player { get; set; }
+        public Dictionary<string, DataObject> Data { get; set; }
+    }
+
+    public class LobbyService
+    {
+        private const string IdChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+
+        private static LobbyService instance;
+
+        // Seeded so a run gives the same lobby ids each time.
+        private readonly System.Random random = new System.Random(1);
+        private readonly List<Lobby> lobbies = new List<Lobby>();
+
+        static LobbyService()
+        {
+            Engine.Resetting += () => instance = null;
+        }
+
+        public static LobbyService Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new LobbyService();
+                }
+                return instance;
+            }
+        }
+
+        // The signed-in player creates the lobby and is its host and first player.
+        public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options)
+        {
+            string playerId = SignedInPlayerId();
+            if (string.IsNullOrEmpty(lobbyName))
+            {
+                throw new ArgumentException("A lobby needs a name.", nameof(lobbyName));
+            }
+            if (maxPlayers < 1 || maxPlayers > 100)
+            {
+                throw new ArgumentOutOfRangeException(nameof(maxPlayers), "A lobby takes 1 to 100 players.");
+            }
+            Player host = options?.Player ?? new Player(playerId);
+            if (host.Id != playerId)
+            {
+                throw new ArgumentException("The lobby's first player must be the signed-in player.", nameof(options));
+            }
+            var data = options?.Data != null ? new Dictionary<string, DataObject>(options.Data) : new Dictionary<string, DataObject>();
+            var lobby = new Lobby(NewId(), lobbyName, maxPlayers, options?.IsPrivate ?? false, playerId, new List<Player> { host }, data);
+            lobbies.Add(lobby);
+            return Task.FromResult(lobby);
+        }
+
+        // Private lobbies are not listed.
+        public Task<QueryResponse> QueryLobbiesAsync()
+        {
+            SignedInPlayerId();
+            return Task.FromResult(new QueryResponse(lobbies.FindAll(l => !l.IsPrivate)));
+        }
+
+        // Only the host may delete a lobby.
+        public Task DeleteLobbyAsync(string lobbyId)
+        {
+            Lobby lobby = Find(lobbyId);
+            if (lobby.HostId != SignedInPlayerId())
+            {
+                throw new InvalidOperationException("Only the host can delete lobby " + lobbyId);
+            }
+            lobbies.Remove(lobby);
+            return Task.CompletedTask;
+        }
+
+        // A leaving host hands the lobby to the next player; a lobby left empty is deleted.
+        public Task RemovePlayerAsync(string lobbyId, string playerId)
+        {
+            string caller = SignedInPlayerId();
+            Lobby lobby = Find(lobbyId);
+            if (caller != playerId && caller != lobby.HostId)
+            {
+                throw new InvalidOperationException("Only the host can remove another player.");
+            }
+            if (lobby.Players.RemoveAll(p => p.Id == playerId) == 0)
+            {
+                throw new ArgumentException("Player " + playerId + " is not in lobby " + lobbyId);
+            }
+            if (lobby.Players.Count == 0)
+            {
+                lobbies.Remove(lobby);
+            }
+            else if (lobby.HostId == playerId)
+            {
+                lobby.HostId = lobby.Players[0].Id;
+            }
+            return Task.CompletedTask;
+        }
+
+        private static string SignedInPlayerId()
+        {
+            if (!AuthenticationService.Instance.IsSignedIn)
+            {
+                throw new InvalidOperationException("The lobby service needs a signed-in player.");
+            }
+            return AuthenticationService.Instance.PlayerId;
+        }
+
+        private Lobby Find(string lobbyId)
+        {
+            Lobby lobby = lobbies.Find(l => l.Id == lobbyId);
+            if (lobby == null)
+            {
+                throw new ArgumentException("No lobby " + lobbyId);
+            }
+            return lobby;
+        }
+
+        private string NewId()
+        {
+            char[] chars = new char[22];
+            for (int i = 0; i < chars.Length; i++)
+            {
+                chars[i] = IdChars[random.Next(IdChars.Length)];
+            }
+            return new string(chars);
+        }
+    }
+}
+
+namespace Unity.Services.Lobbies.Models
+{
+    public class Lobby
+    {
+        public Lobby(string id, string name, int maxPlayers, bool isPrivate, string hostId, List<Player> players, Dictionary<string, DataObject> data)
+        {
+            Id = id;
+            Name = name;
+            MaxPlayers = maxPlayers;
+            IsPrivate = isPrivate;
+            HostId = hostId;
+            Players = players;
+            Data = data;
+        }
+
+        public string Id { get; }
+        public string Name { get; }
+        public int MaxPlayers { get; }
+        public bool IsPrivate { get; }
+        public string HostId { get; internal set; }
+        public List<Player> Players { get; }
+        public Dictionary<string, DataObject> Data { get; }
+    }
+
+    public class Player
+    {
+        public Player(string id = null, Dictionary<string, PlayerDataObject> data = null)
+        {
+            Id = id;
+            Data = data;
+        }
+
+        public string Id { get; }
+        public Dictionary<string, PlayerDataObject> Data { get; }
+    }
+
+    public class DataObject
+    {
+        public enum VisibilityOptions
+        {
+            Public,
+            Member,
+            Private
+        }
+
+        public DataObject(VisibilityOptions visibility, string value)
+        {
+            Visibility = visibility;
+            Value = value;
+        }
+
+        public VisibilityOptions Visibility { get; }
+        public string Value { get; }
+    }
+
+    public class PlayerDataObject
+    {
+        public enum VisibilityOptions
+        {
+            Public,
+            Member,
+            Private
+        }
+
+        public PlayerDataObject(VisibilityOptions visibility, string value)
+        {
+            Visibility = visibility;
+            Value = value;
+        }
+
+        public VisibilityOptions Visibility { get; }
+        public string Value { get; }
+    }
+
+    public class QueryResponse
+    {
+        public QueryResponse(List<Lobby> results)
+        {
+            Results = results;
+        }
+
+        public List<Lobby> Results { get; }
+    }
+}

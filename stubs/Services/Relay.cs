@@ -1,0 +1,117 @@
+// Stand-in for Unity Gaming Services (Unity.Services.Relay: allocations and join codes): not the real library.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Unity.Services.Relay.Models;
+using UnityEngine;
+
+namespace Unity.Services.Relay
+{
+    public class RelayService
+    {
+        private const string JoinCodeChars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+        private const int FirstPort = 7777;
+
+        private static RelayService instance;
+
+        // Seeded so a run gives the same ids and codes each time.
+        private readonly System.Random random = new System.Random(1);
+        private readonly List<Allocation> allocations = new List<Allocation>();
+        private readonly Dictionary<Guid, string> joinCodes = new Dictionary<Guid, string>();
+
+        static RelayService()
+        {
+            Engine.Resetting += () => instance = null;
+        }
+
+        public static RelayService Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new RelayService();
+                }
+                return instance;
+            }
+        }
+
+        // Each allocation gets its own loopback port.
+        public Task<Allocation> CreateAllocationAsync(int maxConnections)
+        {
+            if (maxConnections < 1 || maxConnections > 100)
+            {
+                throw new ArgumentOutOfRangeException(nameof(maxConnections), "A relay allocation takes 1 to 100 connections.");
+            }
+            byte[] idBytes = RandomBytes(16);
+            var server = new RelayServer("127.0.0.1", FirstPort + allocations.Count);
+            var allocation = new Allocation(new Guid(idBytes), idBytes, RandomBytes(64), RandomBytes(16), server);
+            allocations.Add(allocation);
+            return Task.FromResult(allocation);
+        }
+
+        // One code per allocation: asking again gives the same code.
+        public Task<string> GetJoinCodeAsync(Guid allocationId)
+        {
+            if (!allocations.Exists(a => a.AllocationId == allocationId))
+            {
+                throw new ArgumentException("No relay allocation " + allocationId);
+            }
+            if (!joinCodes.TryGetValue(allocationId, out string code))
+            {
+                do
+                {
+                    char[] chars = new char[6];
+                    for (int i = 0; i < chars.Length; i++)
+                    {
+                        chars[i] = JoinCodeChars[random.Next(JoinCodeChars.Length)];
+                    }
+                    code = new string(chars);
+                }
+                while (joinCodes.ContainsValue(code));
+                joinCodes[allocationId] = code;
+            }
+            return Task.FromResult(code);
+        }
+
+        private byte[] RandomBytes(int count)
+        {
+            byte[] bytes = new byte[count];
+            random.NextBytes(bytes);
+            return bytes;
+        }
+    }
+}
+
+namespace Unity.Services.Relay.Models
+{
+    public class RelayServer
+    {
+        public RelayServer(string ipV4, int port)
+        {
+            IpV4 = ipV4;
+            Port = port;
+        }
+
+        public string IpV4 { get; }
+        public int Port { get; }
+    }
+
+    public class Allocation
+    {
+        public Allocation(Guid allocationId, byte[] allocationIdBytes, byte[] key, byte[] connectionData, RelayServer relayServer)
+        {
+            AllocationId = allocationId;
+            AllocationIdBytes = allocationIdBytes;
+            Key = key;
+            ConnectionData = connectionData;
+            RelayServer = relayServer;
+        }
+
+        public Guid AllocationId { get; }
+        public byte[] AllocationIdBytes { get; }
+        public byte[] Key { get; }
+        public byte[] ConnectionData { get; }
+        public RelayServer RelayServer { get; }
+    }
+}

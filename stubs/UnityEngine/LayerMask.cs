@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine (LayerMask): not the real library.
+namespace UnityEngine
+{
+    public struct LayerMask
+    {
+        public int value;
+
+        public static implicit operator int(LayerMask mask)
+        {
+            return mask.value;
+        }
+
+        public static implicit operator LayerMask(int value)
+        {
+            return new LayerMask { value = value };
+        }
+    }
+}
