@@ -33,20 +33,22 @@ public static class Program
                 continue;
             }
             Console.WriteLine("> " + line);
-            Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Execute(line);
         }
         return 0;
     }
 
     /// <summary>One command: click NAME, press ACTION, hold ACTION SECONDS, move X Y SECONDS, wait SECONDS, look.</summary>
-    public static void Execute(string[] words)
+    public static void Execute(string line)
     {
+        var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float F(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
         switch (words[0])
         {
             case "click":
                 Engine.Click(string.Join(" ", words, 1, words.Length - 1));
-                Engine.Step();
+                // The click is seen in the next frame; the one after shows its result.
+                Engine.Run(2 * Engine.FrameTime);
                 break;
             case "press":
                 InputActionAsset.Get(words[1]).Press();

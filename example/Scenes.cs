@@ -8,6 +8,7 @@ public static class Scenes
     private static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>
     {
         ["empty"] = () => { },
+        ["match"] = MatchScene.Build,
     };
 
     public static IEnumerable<string> Names => s_Scenes.Keys;
@@ -20,6 +21,8 @@ public static class Scenes
         }
         Engine.Reset();
         Engine.Load(build);
+        // The scene's first frame: Start runs everywhere.
+        Engine.Step();
         return true;
     }
 }
