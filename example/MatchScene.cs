@@ -51,6 +51,8 @@ public static class MatchScene
             var button = SceneKit.Obj(mode.ToString(), modes.transform);
             button.Add<UIModeSelect>("mainMenu", mainMenu, "buttonStart", button.Add<Button>(), "gameMode", mode);
         }
+        MatchBots.Build();
+        MatchMenu.Build();
     }
 
     /// <summary>The map with its standing snow tiles: all but the first row, where the first two spawn points are.</summary>

@@ -9,6 +9,8 @@ public static class Scenes
     {
         ["empty"] = () => { },
         ["match"] = MatchScene.Build,
+        ["solo"] = SoloScene.Build,
+        ["football"] = RoundsScene.Football, ["mines"] = RoundsScene.Mines, ["bricks"] = RoundsScene.Bricks, ["reveal"] = RoundsScene.Reveal,
     };
 
     public static IEnumerable<string> Names => s_Scenes.Keys;

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A melee swing: for swingTime seconds everything with an IState within reach in front of the
-/// player takes damage, each once per swing.
+/// A melee swing: for swingTime seconds everything with an IState (or a Knight) within reach in
+/// front of the player takes damage, each once per swing.
 /// </summary>
 public class AbilityMelee : MonoBehaviour
 {
@@ -15,7 +15,7 @@ public class AbilityMelee : MonoBehaviour
     private float damage = 1f;
 
     private float swingTimer;
-    private readonly HashSet<IState> hitThisSwing = new HashSet<IState>();
+    private readonly HashSet<object> hitThisSwing = new HashSet<object>();
 
     public bool IsShooting => swingTimer > 0;
 
@@ -53,12 +53,20 @@ public class AbilityMelee : MonoBehaviour
         foreach (Collider hit in Physics.OverlapBox(center, halfExtents, transform.rotation))
         {
             IState target = hit.GetComponentInParent<IState>();
-            if (target == null || target == self || !hitThisSwing.Add(target))
+            Knight knight = target == null ? hit.GetComponentInParent<Knight>() : null;
+            if ((target == null && knight == null) || target == self || !hitThisSwing.Add((object)target ?? knight))
             {
                 continue;
             }
             Debug.Log("AbilityMelee :: hit " + hit.gameObject.name, hit.gameObject);
-            target.Hit(damage);
+            if (target != null)
+            {
+                target.Hit(damage);
+            }
+            else
+            {
+                knight.Hit(damage);
+            }
         }
     }
 }

@@ -176,6 +176,9 @@ public class NetMine : NetworkBehaviour
         if (target.TryGet(out NetworkObject prey))
         {
             NetLogger.Log($"PushRpc {prey.name}", "orange");
+            // Read before the kill, which may untag the prey.
+            var p = prey.CompareTag("Player");
+            var e = prey.CompareTag("Enemy");
             // Enemies use KillImmediately with this mine as the source; players use plain Kill.
             if (prey.CompareTag("Enemy"))
             {
@@ -186,8 +189,6 @@ public class NetMine : NetworkBehaviour
 
             Utils.Push(prey.gameObject, gameObject, pushForce, 45, true, spinAxis, spinSpeed, true);
 
-            var p = prey.CompareTag("Player");
-            var e = prey.CompareTag("Enemy");
             // Points go to the other side: a player hit scores for zombies, an enemy hit for
             // players.
             if (p)

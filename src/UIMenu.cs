@@ -29,6 +29,7 @@ public class UIMenu : MonoBehaviour {
         Events.AddSoft += OnAddSoft;
         buttonShop.onClick.AddListener(ShowShopScreen);
         buttonBack.onClick.AddListener(ShowPreparationScreen);
+        buttonPauseExit.onClick.AddListener(ExitGame);
 
         pauseAction = playerInput.actions.FindAction("Pause");
         coinsText.text = "x 0";
@@ -55,7 +56,14 @@ public class UIMenu : MonoBehaviour {
                 return;
             }
             pauseMenu.SetActive(true);
+            Events.OnShowUI?.Invoke(true);
         }
+    }
+
+    private void ExitGame() {
+        pauseMenu.SetActive(false);
+        Events.OnShowUI?.Invoke(false);
+        Events.GameOver?.Invoke();
     }
 
     void OnStartGame() {
@@ -91,6 +99,7 @@ public class UIMenu : MonoBehaviour {
     private void OnAddSoft() {
         softCount++;
         softText.text = "x " + softCount;
+        NetLogger.Log("Soft " + softText.text);
     }
     
     /// <summary>
@@ -99,5 +108,6 @@ public class UIMenu : MonoBehaviour {
     private void OnAddCoins(int count) {
         coinsCount += count;
         coinsText.text = "x " + coinsCount;
+        NetLogger.Log("Coins " + coinsText.text);
     }
 }

@@ -324,6 +324,8 @@ public class Zombie : MonoBehaviour, IState
         if (Health <= 0)
         {
             State = EnemyState.Dead;
+            // Stops the WaitStun that Hit has just started, so the dead zombie does not wake again.
+            StopAllCoroutines();
             StartCoroutine(AnimateAndKill(default));
         }
     }
@@ -338,8 +340,7 @@ public class Zombie : MonoBehaviour, IState
         if (State == EnemyState.Dead)
             return;
 
-        // Stun runs before the damage, so a lethal hit still starts WaitStun, which later sets
-        // Idle and re-enables AIPath.
+        // Stun runs before the damage; a lethal hit then stops its WaitStun.
         Stun();
         UpdateHealth(damage);
     }

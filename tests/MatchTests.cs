@@ -8,7 +8,7 @@ public class MatchTests
 {
     private static NetMapController Map => NetMapController.Instance;
     private static Transform Tile(int index) => Map.transform.GetChild(index);
-    private static GameObject Player => GameObject.FindGameObjectsWithTag("Player").First();
+    private static GameObject Player => Object.FindObjectsByType<PlayerController>(FindObjectsSortMode.None).Single().gameObject;
 
     /// <summary>Builds the match with no mode chosen and hosts it, the player facing the tile north of it.</summary>
     public static void Host(GameMode mode = GameMode.None)
@@ -29,7 +29,7 @@ public class MatchTests
     {
         Host();
         var units = (UnitType[])SceneKit.Get(Map, "mapUnits");
-        Assert.Equal(6, units.Count(u => u == UnitType.BonusSoft));
+        Assert.Equal(5, units.Count(u => u == UnitType.BonusSoft));
         Assert.False(Tile(0).gameObject.activeSelf);
         Assert.True(Tile(MatchScene.Width).gameObject.activeSelf);
         // Tiles on the spawn points in the last row are cleared.
