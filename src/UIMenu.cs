@@ -99,7 +99,6 @@ public class UIMenu : MonoBehaviour {
     private void OnAddSoft() {
         softCount++;
         softText.text = "x " + softCount;
-        NetLogger.Log("Soft " + softText.text);
     }
     
     /// <summary>
@@ -108,6 +107,5 @@ public class UIMenu : MonoBehaviour {
     private void OnAddCoins(int count) {
         coinsCount += count;
         coinsText.text = "x " + coinsCount;
-        NetLogger.Log("Coins " + coinsText.text);
     }
 }
