@@ -12,7 +12,6 @@ public static class Program
     public static int Main(string[] args)
     {
         string scene = args.Length > 0 ? args[0] : "empty";
-        UnityEngine.Random.InitState(1);
         if (!Scenes.Build(scene))
         {
             Console.Error.WriteLine("Unknown scene: " + scene + ". Scenes: " + string.Join(", ", Scenes.Names));

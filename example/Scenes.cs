@@ -22,6 +22,8 @@ public static class Scenes
             return false;
         }
         Engine.Reset();
+        // Every start of a scene draws the same random numbers.
+        UnityEngine.Random.InitState(1);
         Engine.Load(build);
         // The scene's first frame: Start runs everywhere.
         Engine.Step();

@@ -112,7 +112,6 @@ public class BotsTests
     [Fact]
     public void FlagsModePlacesFlagsOnTilesAndEndsTheRoundWhenAllAreCaptured()
     {
-        UnityEngine.Random.InitState(1);
         Host(GameMode.Flags);
         var tiles = Enumerable.Range(0, MatchScene.Width * MatchScene.Height).Select(Tile).ToList();
         Assert.Contains(Flag(0).transform.position, tiles);

@@ -10,7 +10,6 @@ public class RoundsTests
     private void Host(string scene)
     {
         GameController.Mode = GameMode.None;
-        Random.InitState(1);
         Scenes.Build(scene);
         Events.AddPointToPlayer += () => players++;
         Events.AddPointToZombie += () => zombies++;

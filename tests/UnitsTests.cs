@@ -82,7 +82,12 @@ public class UnitsTests
     public void MushroomOpensItsBoxKillsThePlayerAndGoes()
     {
         var mushroom = Open<NetMushroom>(UnitType.PlantExplosion, 9);
-        ((UnitType[])SceneKit.Get(Map, "mapUnits"))[17] = UnitType.BonusSoft;
+        var units = (UnitType[])SceneKit.Get(Map, "mapUnits");
+        foreach (int i in new[] { 8, 10, 16, 18 })
+        {
+            units[i] = UnitType.None;
+        }
+        units[17] = UnitType.BonusSoft;
         Program.Execute("wait 0.9");
         int scans = AstarPath.active.ScanCount;
         Program.Execute("wait 0.2");
