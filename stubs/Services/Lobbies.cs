@@ -46,19 +46,7 @@ namespace Unity.Services.Lobbies
         public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options)
         {
             string playerId = SignedInPlayerId();
-            if (string.IsNullOrEmpty(lobbyName))
-            {
-                throw new ArgumentException("A lobby needs a name.", nameof(lobbyName));
-            }
-            if (maxPlayers < 1 || maxPlayers > 100)
-            {
-                throw new ArgumentOutOfRangeException(nameof(maxPlayers), "A lobby takes 1 to 100 players.");
-            }
             Player host = options?.Player ?? new Player(playerId);
-            if (host.Id != playerId)
-            {
-                throw new ArgumentException("The lobby's first player must be the signed-in player.", nameof(options));
-            }
             var data = options?.Data != null ? new Dictionary<string, DataObject>(options.Data) : new Dictionary<string, DataObject>();
             var lobby = new Lobby(NewId(), lobbyName, maxPlayers, options?.IsPrivate ?? false, playerId, new List<Player> { host }, data);
             lobbies.Add(lobby);

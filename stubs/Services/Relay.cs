@@ -39,10 +39,6 @@ namespace Unity.Services.Relay
         // Each allocation gets its own loopback port.
         public Task<Allocation> CreateAllocationAsync(int maxConnections)
         {
-            if (maxConnections < 1 || maxConnections > 100)
-            {
-                throw new ArgumentOutOfRangeException(nameof(maxConnections), "A relay allocation takes 1 to 100 connections.");
-            }
             byte[] idBytes = RandomBytes(16);
             var server = new RelayServer("127.0.0.1", FirstPort + allocations.Count);
             var allocation = new Allocation(new Guid(idBytes), idBytes, RandomBytes(64), RandomBytes(16), server);
