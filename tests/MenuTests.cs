@@ -75,6 +75,17 @@ public class MenuTests
     }
 
     [Fact]
+    public void DeliveryCompletesWhenTheCarriedGiftReachesTheTarget()
+    {
+        Play("Delivery");
+        Player.transform.position = All<MapBonus>().Single(b => b.name == "Gift(Clone)").transform.position;
+        Engine.Step();
+        Player.transform.position = All<MapBonus>().Single(b => b.name == "GiftTarget(Clone)").transform.position;
+        Engine.Step();
+        Assert.True(Item.IsCompleted);
+    }
+
+    [Fact]
     public void BreakAllBoxesShowsTheShareDugAndCompletesOnTheLast()
     {
         Play("BreakAllBoxes");
