@@ -82,7 +82,7 @@ namespace Unity.Netcode
                 ConnectionApprovalCallback(request, new ConnectionApprovalResponse());
             }
 
-            m_ConnectedClients[LocalClientId] = new NetworkClient { ClientId = LocalClientId };
+            m_ConnectedClients[LocalClientId] = new NetworkClient();
             var prefab = NetworkConfig.PlayerPrefab;
             if (prefab != null)
             {
@@ -175,7 +175,6 @@ namespace Unity.Netcode
 
     public class NetworkClient
     {
-        public ulong ClientId { get; internal set; }
         public NetworkObject PlayerObject { get; internal set; }
     }
 }

@@ -11,7 +11,6 @@ namespace Unity.Netcode
         [field: NonSerialized] public ulong NetworkObjectId { get; private set; }
         [field: NonSerialized] public ulong OwnerClientId { get; private set; }
         [field: NonSerialized] public bool IsSpawned { get; private set; }
-        [field: NonSerialized] public bool IsPlayerObject { get; private set; }
 
         [NonSerialized] private NetworkManager m_Manager;
         // Kept from spawn, so the despawn reaches children that are destroyed first.
@@ -55,7 +54,6 @@ namespace Unity.Netcode
             }
             m_Manager = manager;
             OwnerClientId = ownerClientId;
-            IsPlayerObject = isPlayerObject;
             IsSpawned = true;
             NetworkObjectId = manager.AddSpawned(this, ownerClientId, isPlayerObject);
 
