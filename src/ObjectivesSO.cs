@@ -14,20 +14,9 @@ public class ObjectivesSO : ScriptableObject
     /// </summary>
     public float countMultiplier;
 
-    /// <summary>
-    /// Throws KeyNotFoundException when no entry has this type, naming the asset.
-    /// </summary>
     public Objective GetObjective(ObjectiveType type)
     {
-        foreach (Objective objective in objectives)
-        {
-            if (objective.type == type)
-            {
-                return objective;
-            }
-        }
-
-        throw new KeyNotFoundException($"{name} has no objective {type}");
+        return objectives.Find(objective => objective.type == type);
     }
 
     public int GetReward(ObjectiveType type)
