@@ -140,8 +140,8 @@ public static class SoloScene
         var config = ScriptableObject.CreateInstance<MapConfigSO>();
         config.units = new[]
         {
-            new MapConfigSO.Unit { type = UnitType.Zombie, count = 2, prefab = Zombie(Unit("Zombie"), null) },
             new MapConfigSO.Unit { type = UnitType.PlantShooter, count = 2, prefab = Plant() },
+            new MapConfigSO.Unit { type = UnitType.Zombie, count = 2, prefab = Zombie(Unit("Zombie"), null) },
             new MapConfigSO.Unit { type = UnitType.PlantExplosion, count = 2, prefab = Mushroom() },
         };
         map.Add<NetMapController>("mapConfig", config, "blockManager", blocks, "randomizeMap", false);
