@@ -11,27 +11,15 @@ namespace Unity.Services.Authentication
     {
         private const string DefaultProfile = "default";
 
-        private static AuthenticationService instance;
-
         // Times each profile's stored credentials were cleared: a cleared profile signs in as a new player.
         private readonly Dictionary<string, int> clearedCredentials = new Dictionary<string, int>();
 
         static AuthenticationService()
         {
-            Engine.Resetting += () => instance = null;
+            Engine.Resetting += () => Instance = new AuthenticationService();
         }
 
-        public static AuthenticationService Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new AuthenticationService();
-                }
-                return instance;
-            }
-        }
+        public static AuthenticationService Instance { get; private set; } = new AuthenticationService();
 
         public string Profile { get; private set; } = DefaultProfile;
         public string PlayerId { get; private set; }

@@ -19,28 +19,16 @@ namespace Unity.Services.Lobbies
     {
         private const string IdChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
 
-        private static LobbyService instance;
-
         // Seeded so a run gives the same lobby ids each time.
         private readonly System.Random random = new System.Random(1);
         private readonly List<Lobby> lobbies = new List<Lobby>();
 
         static LobbyService()
         {
-            Engine.Resetting += () => instance = null;
+            Engine.Resetting += () => Instance = new LobbyService();
         }
 
-        public static LobbyService Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new LobbyService();
-                }
-                return instance;
-            }
-        }
+        public static LobbyService Instance { get; private set; } = new LobbyService();
 
         // The signed-in player creates the lobby and is its host and first player.
         public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options)

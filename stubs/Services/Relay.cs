@@ -12,8 +12,6 @@ namespace Unity.Services.Relay
         private const string JoinCodeChars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
         private const int FirstPort = 7777;
 
-        private static RelayService instance;
-
         // Seeded so a run gives the same ids and codes each time.
         private readonly System.Random random = new System.Random(1);
         private readonly List<Allocation> allocations = new List<Allocation>();
@@ -21,20 +19,10 @@ namespace Unity.Services.Relay
 
         static RelayService()
         {
-            Engine.Resetting += () => instance = null;
+            Engine.Resetting += () => Instance = new RelayService();
         }
 
-        public static RelayService Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new RelayService();
-                }
-                return instance;
-            }
-        }
+        public static RelayService Instance { get; private set; } = new RelayService();
 
         // Each allocation gets its own loopback port.
         public Task<Allocation> CreateAllocationAsync(int maxConnections)
