@@ -25,7 +25,7 @@ namespace UnityEngine.InputSystem
         {
             if (!s_Actions.TryGetValue(name, out var action))
             {
-                s_Actions[name] = action = new InputAction(name);
+                s_Actions[name] = action = new InputAction();
             }
             return action;
         }
@@ -33,13 +33,10 @@ namespace UnityEngine.InputSystem
 
     public class InputAction
     {
-        public string name { get; }
         private bool m_Pressed;
         private int m_PressedFrame = -1;
         private int m_ReleasedFrame = -1;
         private Vector2 m_Value;
-
-        public InputAction(string name) { this.name = name; }
 
         public bool WasPressedThisFrame() => m_PressedFrame == Time.frameCount;
         public bool WasReleasedThisFrame() => m_ReleasedFrame == Time.frameCount;

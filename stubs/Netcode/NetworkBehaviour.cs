@@ -13,8 +13,6 @@ namespace Unity.Netcode
         public NetworkObject NetworkObject => GetComponentInParent<NetworkObject>();
 
         public bool IsServer => NetworkManager != null && NetworkManager.IsServer;
-        public bool IsClient => NetworkManager != null && NetworkManager.IsClient;
-        public bool IsHost => NetworkManager != null && NetworkManager.IsHost;
         public bool HasAuthority => IsServer;
         public bool IsOwner => NetworkManager != null && OwnerClientId == NetworkManager.LocalClientId;
         // There is no distributed-authority session here.
@@ -59,9 +57,6 @@ namespace Unity.Netcode
     {
         public RpcAttribute(SendTo target)
         {
-            Target = target;
         }
-
-        public SendTo Target { get; }
     }
 }

@@ -76,12 +76,6 @@ namespace Unity.Netcode
                 }
             }
 
-            if (NetworkConfig.ConnectionApproval && ConnectionApprovalCallback != null)
-            {
-                var request = new ConnectionApprovalRequest { ClientNetworkId = LocalClientId, Payload = new byte[0] };
-                ConnectionApprovalCallback(request, new ConnectionApprovalResponse());
-            }
-
             m_ConnectedClients[LocalClientId] = new NetworkClient();
             var prefab = NetworkConfig.PlayerPrefab;
             if (prefab != null)
@@ -170,7 +164,6 @@ namespace Unity.Netcode
     public class NetworkConfig
     {
         public GameObject PlayerPrefab;
-        public bool ConnectionApproval;
     }
 
     public class NetworkClient

@@ -138,11 +138,6 @@ namespace Unity.Netcode
             return true;
         }
 
-        public static implicit operator NetworkObjectReference(NetworkObject networkObject)
-        {
-            return new NetworkObjectReference(networkObject);
-        }
-
         public static implicit operator NetworkObjectReference(GameObject gameObject)
         {
             if (gameObject == null)

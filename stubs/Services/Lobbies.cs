@@ -155,18 +155,14 @@ namespace Unity.Services.Lobbies.Models
     {
         public enum VisibilityOptions
         {
-            Public,
-            Member,
-            Private
+            Public
         }
 
         public DataObject(VisibilityOptions visibility, string value)
         {
-            Visibility = visibility;
             Value = value;
         }
 
-        public VisibilityOptions Visibility { get; }
         public string Value { get; }
     }
 
@@ -174,18 +170,14 @@ namespace Unity.Services.Lobbies.Models
     {
         public enum VisibilityOptions
         {
-            Public,
-            Member,
-            Private
+            Public
         }
 
         public PlayerDataObject(VisibilityOptions visibility, string value)
         {
-            Visibility = visibility;
             Value = value;
         }
 
-        public VisibilityOptions Visibility { get; }
         public string Value { get; }
     }
 

@@ -9,22 +9,16 @@ namespace UnityEngine
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : System.Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Method, AllowMultiple = true)]
     public class ContextMenu : System.Attribute
     {
-        public readonly string menuItem;
-
         public ContextMenu(string itemName)
         {
-            menuItem = itemName;
         }
     }
 }
@@ -34,11 +28,8 @@ namespace UnityEngine.Serialization
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
     public class FormerlySerializedAsAttribute : System.Attribute
     {
-        public string oldName { get; }
-
         public FormerlySerializedAsAttribute(string oldName)
         {
-            this.oldName = oldName;
         }
     }
 }
