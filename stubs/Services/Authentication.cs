@@ -1,6 +1,5 @@
 // Stand-in for Unity Gaming Services (Unity.Services.Authentication: anonymous sign-in): not the real library.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using Unity.Services.Core;
 using UnityEngine;
@@ -10,9 +9,6 @@ namespace Unity.Services.Authentication
     public class AuthenticationService
     {
         private const string DefaultProfile = "default";
-
-        // Times each profile's stored credentials were cleared: a cleared profile signs in as a new player.
-        private readonly Dictionary<string, int> clearedCredentials = new Dictionary<string, int>();
 
         static AuthenticationService()
         {
@@ -41,19 +37,13 @@ namespace Unity.Services.Authentication
             {
                 throw new InvalidOperationException("The player is already signed in.");
             }
-            clearedCredentials.TryGetValue(Profile, out int generation);
-            PlayerId = MakePlayerId(Profile + "#" + generation);
+            PlayerId = MakePlayerId(Profile + "#0");
             return Task.CompletedTask;
         }
 
         public void SignOut(bool clearCredentials)
         {
             PlayerId = null;
-            if (clearCredentials)
-            {
-                clearedCredentials.TryGetValue(Profile, out int generation);
-                clearedCredentials[Profile] = generation + 1;
-            }
         }
 
         public void SwitchProfile(string profile)

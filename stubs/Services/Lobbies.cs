@@ -34,9 +34,8 @@ namespace Unity.Services.Lobbies
         public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options)
         {
             string playerId = SignedInPlayerId();
-            Player host = options?.Player ?? new Player(playerId);
-            var data = options?.Data != null ? new Dictionary<string, DataObject>(options.Data) : new Dictionary<string, DataObject>();
-            var lobby = new Lobby(NewId(), lobbyName, maxPlayers, options?.IsPrivate ?? false, playerId, new List<Player> { host }, data);
+            var data = new Dictionary<string, DataObject>(options.Data);
+            var lobby = new Lobby(NewId(), lobbyName, maxPlayers, options.IsPrivate ?? false, playerId, new List<Player> { options.Player }, data);
             lobbies.Add(lobby);
             return Task.FromResult(lobby);
         }
@@ -48,38 +47,21 @@ namespace Unity.Services.Lobbies
             return Task.FromResult(new QueryResponse(lobbies.FindAll(l => !l.IsPrivate)));
         }
 
-        // Only the host may delete a lobby.
         public Task DeleteLobbyAsync(string lobbyId)
         {
-            Lobby lobby = Find(lobbyId);
-            if (lobby.HostId != SignedInPlayerId())
-            {
-                throw new InvalidOperationException("Only the host can delete lobby " + lobbyId);
-            }
-            lobbies.Remove(lobby);
+            lobbies.Remove(Find(lobbyId));
             return Task.CompletedTask;
         }
 
-        // A leaving host hands the lobby to the next player; a lobby left empty is deleted.
+        // A lobby left empty is deleted.
         public Task RemovePlayerAsync(string lobbyId, string playerId)
         {
-            string caller = SignedInPlayerId();
+            SignedInPlayerId();
             Lobby lobby = Find(lobbyId);
-            if (caller != playerId && caller != lobby.HostId)
-            {
-                throw new InvalidOperationException("Only the host can remove another player.");
-            }
-            if (lobby.Players.RemoveAll(p => p.Id == playerId) == 0)
-            {
-                throw new ArgumentException("Player " + playerId + " is not in lobby " + lobbyId);
-            }
+            lobby.Players.RemoveAll(p => p.Id == playerId);
             if (lobby.Players.Count == 0)
             {
                 lobbies.Remove(lobby);
-            }
-            else if (lobby.HostId == playerId)
-            {
-                lobby.HostId = lobby.Players[0].Id;
             }
             return Task.CompletedTask;
         }

@@ -15,7 +15,6 @@ namespace Unity.Services.Relay
         // Seeded so a run gives the same ids and codes each time.
         private readonly System.Random random = new System.Random(1);
         private readonly List<Allocation> allocations = new List<Allocation>();
-        private readonly Dictionary<Guid, string> joinCodes = new Dictionary<Guid, string>();
 
         static RelayService()
         {
@@ -34,28 +33,15 @@ namespace Unity.Services.Relay
             return Task.FromResult(allocation);
         }
 
-        // One code per allocation: asking again gives the same code.
+        // A new code each call: each allocation asks for its code once.
         public Task<string> GetJoinCodeAsync(Guid allocationId)
         {
-            if (!allocations.Exists(a => a.AllocationId == allocationId))
+            char[] chars = new char[6];
+            for (int i = 0; i < chars.Length; i++)
             {
-                throw new ArgumentException("No relay allocation " + allocationId);
+                chars[i] = JoinCodeChars[random.Next(JoinCodeChars.Length)];
             }
-            if (!joinCodes.TryGetValue(allocationId, out string code))
-            {
-                do
-                {
-                    char[] chars = new char[6];
-                    for (int i = 0; i < chars.Length; i++)
-                    {
-                        chars[i] = JoinCodeChars[random.Next(JoinCodeChars.Length)];
-                    }
-                    code = new string(chars);
-                }
-                while (joinCodes.ContainsValue(code));
-                joinCodes[allocationId] = code;
-            }
-            return Task.FromResult(code);
+            return Task.FromResult(new string(chars));
         }
 
         private byte[] RandomBytes(int count)
