@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Unity.Netcode;
 using UnityEngine;
@@ -78,7 +77,6 @@ public class GameController : MonoBehaviour
 
     public void AddPlayer(int playerNum, string name)
     {
-        EnsurePlayer(playerNum);
         playerNames[playerNum] = string.IsNullOrEmpty(name) ? "Player" + playerNum : name;
         scores[playerNum] = 0;
         NetLogger.Log("GameController :: AddPlayer: " + playerNum + " " + playerNames[playerNum]);
@@ -86,20 +84,10 @@ public class GameController : MonoBehaviour
 
     public void AddScore(int playerNum)
     {
-        EnsurePlayer(playerNum);
         scores[playerNum]++;
         NetLogger.Log("GameController :: AddScore: " + NameOf(playerNum) + " has " + scores[playerNum]
             + " | scores: " + string.Join(", ", scores));
         Events.PointsUpdated?.Invoke((int[])scores.Clone());
-    }
-
-    private void EnsurePlayer(int playerNum)
-    {
-        if (playerNum >= scores.Length)
-        {
-            Array.Resize(ref scores, playerNum + 1);
-            Array.Resize(ref playerNames, playerNum + 1);
-        }
     }
 
     private string NameOf(int playerNum)
@@ -124,7 +112,7 @@ public class GameController : MonoBehaviour
         int best = flagsPerPlayer.Max();
         var winners = Enumerable.Range(0, flagsPerPlayer.Length)
             .Where(i => flagsPerPlayer[i] == best)
-            .Select(i => i < playerNames.Length ? NameOf(i) : "Player" + i + " (" + i + ")");
+            .Select(NameOf);
         NetLogger.Log("GameController :: RoundOver: flags per player: " + string.Join(", ", flagsPerPlayer)
             + " | winner: " + string.Join(" and ", winners), "yellow");
     }

@@ -18,20 +18,14 @@ public class InteractUI : MonoBehaviour
         shownQuarter = 0;
         gameObject.SetActive(true);
         transform.position = position;
-        if (fill != null)
-        {
-            fill.fillAmount = 0;
-        }
+        fill.fillAmount = 0;
         NetLogger.Log("InteractUI :: dig " + target.name + " started", "white");
     }
 
     public void UpdateUI(float progress)
     {
         progress = Mathf.Clamp01(progress);
-        if (fill != null)
-        {
-            fill.fillAmount = progress;
-        }
+        fill.fillAmount = progress;
 
         // Logged once per quarter passed, so a console run shows the dig without a line per frame.
         int quarter = (int)(progress * 4);

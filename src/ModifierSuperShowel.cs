@@ -20,13 +20,6 @@ public class ModifierSuperShowel : MonoBehaviour
     private IEnumerator Start()
     {
         IPlayer player = GetComponent<IPlayer>();
-        if (player == null)
-        {
-            Debug.Log("ModifierSuperShowel :: no player on " + gameObject.name);
-            Destroy(this);
-            yield break;
-        }
-
         int playerNum = player.GetPlayerNumber();
         player.SetInteractTime(interactTime);
         NetLogger.Log("ModifierSuperShowel :: player " + playerNum + " digs in " + interactTime + " s for " + duration + " s");

@@ -12,7 +12,6 @@ public class Projectile : MonoBehaviour
     private float lifetime = 3f;
 
     private GameObject owner;
-    private Rigidbody rb;
     private bool launched;
 
     public void Launch(GameObject owner)
@@ -22,21 +21,8 @@ public class Projectile : MonoBehaviour
         gameObject.SetActive(true);
         launched = true;
 
-        rb = GetComponent<Rigidbody>();
-        if (rb != null && !rb.isKinematic)
-        {
-            rb.linearVelocity = transform.forward * speed;
-        }
+        GetComponent<Rigidbody>().linearVelocity = transform.forward * speed;
         Destroy(gameObject, lifetime);
-    }
-
-    private void Update()
-    {
-        // Without a physics body to carry it, the projectile moves itself.
-        if (launched && (rb == null || rb.isKinematic))
-        {
-            transform.position += transform.forward * (speed * Time.deltaTime);
-        }
     }
 
     private void OnTriggerEnter(Collider other)

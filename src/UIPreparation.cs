@@ -40,10 +40,7 @@ public class UIPreparation : MonoBehaviour
     {
         gameObject.SetActive(true);
         // The controller clears its choices when a round's results are shown, so the total is 0 again.
-        if (objectiveController.objectives.Count == 0 && objectiveController.modifiers.Count == 0)
-        {
-            rewardText.text = "Reward: 0";
-        }
+        rewardText.text = "Reward: 0";
     }
 
     public void Hide()

@@ -10,8 +10,7 @@ public static class Utils
     /// Throws target away from source at force, raised angle degrees above the horizontal; with
     /// no source it is thrown backward from its own facing. spinSpeed is in degrees per second
     /// about the world axis spinAxis. The last flag, rootMotion, switches the target's Animator to
-    /// applyRootMotion, so its hit animation carries the body as it flies (Knight, NetBall and
-    /// NetMine throw that way, NetMushroom and Mushroom do not); Respawn switches it off again.
+    /// applyRootMotion, so its hit animation carries the body as it flies; Respawn switches it off again.
     /// </summary>
     public static void Push(GameObject target, GameObject source, float force, float angle = 45, bool spin = false,
         Vector3 spinAxis = default, float spinSpeed = 360, bool rootMotion = false)
