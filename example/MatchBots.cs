@@ -12,12 +12,9 @@ public static class MatchBots
     /// <summary>Where the scene puts the flags: in the open first row, east of the player's spawn point.</summary>
     public static readonly Vector3[] FlagPlaces = { new Vector3(1.5f, 0.5f, -3.5f), new Vector3(0.5f, 0.5f, -3.5f) };
 
-    public static void Build()
+    /// <summary>The bots and flags, in the players' colours: the one config the player prefab uses.</summary>
+    public static void Build(ColorConfigSO colors)
     {
-        // The players' colours: the one config the player prefab uses.
-        var playerPrefab = Object.FindObjectsByType<NetworkManager>(FindObjectsSortMode.None)[0].NetworkConfig.PlayerPrefab;
-        var colors = (ColorConfigSO)SceneKit.Get(playerPrefab.GetComponent<PlayerColor>(), "colorConfig");
-
         var bots = SceneKit.Obj("BotController");
         bots.Add<NetworkObject>();
         bots.Add<BotController>("botPrefab", BotPrefab(colors), "botCount", BotCount);

@@ -45,13 +45,13 @@ public static class MatchScene
         SceneKit.Obj("GameController").Add<GameController>();
 
         var modes = SceneKit.Obj("ModeMenu");
-        var mainMenu = modes.Add<UIMainMenu>();
+        modes.Add<UIMainMenu>();
         foreach (var mode in new[] { GameMode.Score, GameMode.Flags, GameMode.Football })
         {
             var button = SceneKit.Obj(mode.ToString(), modes.transform);
-            button.Add<UIModeSelect>("mainMenu", mainMenu, "buttonStart", button.Add<Button>(), "gameMode", mode);
+            button.Add<UIModeSelect>("buttonStart", button.Add<Button>(), "gameMode", mode);
         }
-        MatchBots.Build();
+        MatchBots.Build(colors);
         MatchMenu.Build();
     }
 
@@ -61,25 +61,13 @@ public static class MatchScene
         var snowMaterial = Mat("Snow");
         var map = SceneKit.Obj("Map");
         map.Add<NetworkObject>();
-        var snowPrefab = Snow(SceneKit.Prefab("Snow", "Snow", 6), snowMaterial);
+        var snowPrefab = SceneKit.Snow(SceneKit.Prefab("Snow", "Snow", 6), snowMaterial);
         snowPrefab.transform.localPosition = new Vector3(0, 0.5f, 0);
         map.Add<GridGenerator>("snowPrefab", snowPrefab, "width", Width, "height", Height);
         var config = ScriptableObject.CreateInstance<MapConfigSO>();
         config.units = MatchUnits.Units();
         map.Add<NetMapController>("mapConfig", config, "blockManager", blockManager, "randomizeMap", false);
-        for (int i = 0; i < Width * Height; i++)
-        {
-            var position = new Vector3(i % Width - (Width - 1) / 2f, 0.5f, i / Width - (Height - 1) / 2f);
-            var tile = Snow(SceneKit.Obj("Snow_" + i, map.transform, position, "Snow", 6), snowMaterial);
-            tile.SetActive(i >= Width);
-        }
-    }
-
-    private static GameObject Snow(GameObject tile, Material material)
-    {
-        tile.Add<BoxCollider>();
-        tile.Add<Renderer>("m_Material", material);
-        return tile;
+        SceneKit.Tiles(map.transform, Width, Height, snowMaterial, true);
     }
 
     private static GameObject PlayerPrefab(ColorConfigSO colors)
@@ -98,7 +86,7 @@ public static class MatchScene
         player.Add<CharacterController>("center", new Vector3(0, 1, 0));
         player.Add<PlayerInput>();
         player.Add<Animations>();
-        player.Add<PlayerController>("root", body, "ragdoll", body);
+        player.Add<PlayerController>();
         player.Add<NetInteract>("interactUI", interactUI, "highlightMaterial", Mat("Highlight"), "defaultMaterial", Mat("Snow"));
         player.Add<AbilityShoot>("projectilePrefab", ProjectilePrefab(), "spawnPoint", muzzle.transform);
         player.Add<PlayerColor>("colorConfig", colors);

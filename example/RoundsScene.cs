@@ -85,13 +85,7 @@ public static class RoundsScene
         units[width + 2] = UnitType.BonusSoft;
         units[count - 1] = UnitType.Zombie;
         map.Add<NetMapDebug>("mapConfig", config, "timeout", 5f, "blockManager", matchMap.blockManager, "mapUnits", units);
-        for (int i = 0; i < count; i++)
-        {
-            var tile = SceneKit.Obj("Snow_" + i, map.transform, matchMap.transform.GetChild(i).localPosition, "Snow", 6);
-            tile.Add<BoxCollider>();
-            tile.Add<Renderer>("m_Material", MatchScene.Mat("Snow"));
-            tile.SetActive(i >= width);
-        }
+        SceneKit.Tiles(map.transform, width, MatchScene.Height, MatchScene.Mat("Snow"), true);
     }
 
     /// <summary>The match without its bots and flags, which would walk into the round or end it.</summary>

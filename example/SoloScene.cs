@@ -145,13 +145,7 @@ public static class SoloScene
             new MapConfigSO.Unit { type = UnitType.PlantExplosion, count = 2, prefab = Mushroom() },
         };
         map.Add<NetMapController>("mapConfig", config, "blockManager", blocks, "randomizeMap", false);
-        for (int i = 0; i < Width * Height; i++)
-        {
-            var position = new Vector3(i % Width - (Width - 1) / 2f, 0.5f, i / Width - (Height - 1) / 2f);
-            var tile = SceneKit.Obj("Snow_" + i, map.transform, position, "Snow", 6);
-            tile.Add<BoxCollider>();
-            tile.Add<Renderer>("m_Material", snow);
-        }
+        SceneKit.Tiles(map.transform, Width, Height, snow, false);
     }
 
     private static GameObject Unit(string name)
