@@ -77,7 +77,8 @@ public static class SoloScene
     public static GameObject Zombie(GameObject zombie, BlockManager blocks)
     {
         var skins = new SkinnedMeshRenderer[1];
-        Body(zombie, skins).Add<ColissionCollector>();
+        // The ragdoll's body collider: its collision when the dead body lands sinks the zombie.
+        Body(zombie, skins).Add<ColissionCollector>().gameObject.Add<BoxCollider>("center", new Vector3(0, 1, 0), "size", new Vector3(0.6f, 2, 0.6f));
         var headIK = SceneKit.Obj("HeadIK", zombie.transform, new Vector3(0, 1.8f, 0));
         var head = SceneKit.Obj("Head", zombie.transform, new Vector3(0, 1.8f, 0));
         head.Add<BoxCollider>("size", Vector3.one * 0.3f);
@@ -113,7 +114,8 @@ public static class SoloScene
     {
         var bot = SceneKit.Obj("Bot", null, spawn.position, "Player", 10);
         Body(bot);
-        var trigger = SceneKit.Obj("Trigger", bot.transform);
+        // On Ignore Raycast, so sight rays reach the bot itself.
+        var trigger = SceneKit.Obj("Trigger", bot.transform, default, null, 2);
         trigger.Add<SphereCollider>("isTrigger", true, "center", new Vector3(0, 1, 0), "radius", 0.6f);
         trigger.Add<TriggerCollector>();
         var ui = SceneKit.Obj("InteractUI", bot.transform, new Vector3(0, 2.2f, 0));

@@ -72,7 +72,7 @@ public class GameController : MonoBehaviour
         player.PlayerNum = (int)clientId;
         player.respawnPoint = SpawnManager.Instance.GetSpawnPoint(player.PlayerNum);
         player.Init();
-        AddPlayer(player.PlayerNum, LocalPlayerName);
+        AddPlayer(player.PlayerNum, clientId == NetworkManager.Singleton.LocalClientId ? LocalPlayerName : null);
     }
 
     public void AddPlayer(int playerNum, string name)

@@ -62,6 +62,7 @@ public class NetInteract : NetworkBehaviour
         {
             isInteracting = false;
             interactUI.Stop();
+            diggedObject = null;
         }
 
         if (interactAction.IsPressed())

@@ -39,9 +39,10 @@ public class NetMapDebug : NetworkBehaviour
 
         for (int i = 0; i < transform.childCount; i++)
         {
-            // Reveals every tile, then rescans the pathfinding graph once all the snow colliders
-            // are off.
-            SnowDestroyedRpc(i);
+            // Reveals every tile still closed, then rescans the pathfinding graph once all the
+            // snow colliders are off.
+            if (transform.GetChild(i).GetComponent<Collider>().enabled)
+                SnowDestroyedRpc(i);
         }
         AstarPath.active.Scan();
     }

@@ -261,6 +261,7 @@ public class NetMine : NetworkBehaviour
         fx.transform.SetParent(null);
         fx.gameObject.SetActive(true);
         Destroy(fx.gameObject, 2f);
+        StartCoroutine(WaitAndDestroy());
     }
 
     IEnumerator WaitAndDestroy()
@@ -271,6 +272,7 @@ public class NetMine : NetworkBehaviour
         }
 
         yield return new WaitForSeconds(1f);
+        mineSpawner.Mines.Remove(this);
         GetComponent<NetworkObject>().Despawn();
     }
     void OnDrawGizmos()

@@ -77,17 +77,18 @@ public class MatchTests
         Assert.Equal(new Vector3(tile.position.x, 0, tile.position.z), bonus.transform.position);
     }
 
-    [Theory]
-    [InlineData(GameMode.Score, 1)]
-    [InlineData(GameMode.None, 0)]
-    public void ScoreModeScoresDigs(GameMode mode, int points)
+    [Fact]
+    public void ReleasedDigIsNotFinishedFacingAway()
     {
-        Host(mode);
+        Host(GameMode.Score);
         int[] scores = null;
         Events.PointsUpdated += s => scores = s;
         FaceNorthTile();
-        Program.Execute("hold Interact 1.2");
-        Assert.Equal(points, scores?[0] ?? 0);
+        Program.Execute("hold Interact 0.5");
+        Program.Execute("move 0 -1 0.1");
+        Program.Execute("hold Interact 0.8");
+        Assert.Equal(0, scores?[0] ?? 0);
+        Assert.True(Tile(MatchScene.Width + 2).GetComponent<Collider>().enabled);
         Events.PointsUpdated = null;
     }
 

@@ -111,7 +111,8 @@ public class MenuTests
     [Fact]
     public void ResultsPayTheRewardAndEndTheGame()
     {
-        Play("BasketHead", "ModSound");
+        // Delivery's second click takes it out again.
+        Play("Delivery", "BasketHead", "ModSound", "Delivery");
         KickHead();
         Assert.Equal(("Reward: 20", "x 20"), (Text("ResultsReward"), Text("Coins")));
         Program.Execute("click Continue");

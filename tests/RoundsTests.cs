@@ -45,19 +45,45 @@ public class RoundsTests
     }
 
     [Fact]
-    public void KickedMinesExplodeKillAndBreakOthers()
+    public void KickedMinesExplodeKillAndBreakOthersWhichGo()
     {
         Host("mines");
         Program.Execute("wait 1");
         Assert.Equal((1, 0), (players, zombies));
         Assert.Empty(NetMineSpawner.Instance.Mines);
         Program.Execute("wait 3.5");
-        Assert.Equal(2, NetMineSpawner.Instance.Mines.Count);
+        var mines = NetMineSpawner.Instance.Mines.ToList();
+        Assert.Equal(2, mines.Count);
         Program.Execute("move 1 0 3");
+        Program.Execute("wait 2");
         Assert.Equal((1, 1), (players, zombies));
         Assert.Equal(PlayerState.Dead, PlayerState);
-        Assert.True((bool)SceneKit.Get(NetMineSpawner.Instance.Mines.First(), "isDestroyed"));
+        // The exploded mine and the one it broke are despawned and leave the spawner's list.
+        Assert.All(mines, m => Assert.True(m == null));
+        Assert.Empty(NetMineSpawner.Instance.Mines.Intersect(mines));
         Unsubscribe();
+    }
+
+    [Fact]
+    public void KickedMineSlidesSomeMetresAlongTheKickersFacing()
+    {
+        GameController.Mode = GameMode.None;
+        Scenes.Build("mines");
+        Object.Destroy(Find("Zombie"));
+        var spawner = Find("MineSpawner").GetComponent<NetMineSpawner>();
+        SceneKit.Set(spawner, "lifetime", 5f);
+        SceneKit.Set(spawner, "spawnTime", 100f);
+        Program.Execute("click Host");
+        var mine = NetMineSpawner.Instance.Mines.Single();
+        var kicked = (Unity.Netcode.NetworkVariable<bool>)SceneKit.Get(mine, "IsKicked");
+        for (int i = 0; i < 300 && !kicked.Value; i++)
+        {
+            Program.Execute("move 1 0 0.02");
+        }
+        var from = mine.transform.position;
+        Program.Execute("wait 2");
+        Assert.InRange(mine.transform.position.x - from.x, 2f, 2.5f);
+        Assert.Equal(from.z, mine.transform.position.z, 2);
     }
 
     [Fact]
@@ -117,6 +143,8 @@ public class RoundsTests
         Assert.Empty(Object.FindObjectsByType<NetZombie>(FindObjectsSortMode.None));
         Program.Execute("wait 3");
         Assert.All(map.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf));
+        // The dug tile is not opened again: its bonus came out once.
+        Assert.Single(Object.FindObjectsByType<MapBonus>(FindObjectsSortMode.None));
         var zombie = Object.FindObjectsByType<NetZombie>(FindObjectsSortMode.None).Single();
         Assert.Equal(new Vector3(3.5f, 0, 3.5f), zombie.transform.position);
         Unsubscribe();

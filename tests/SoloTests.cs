@@ -120,6 +120,9 @@ public class SoloTests
         Program.Execute("wait 0.1");
         Assert.Equal(PlayerState.Flee, bot.State);
         Program.Execute("wait 1");
+        // The map zombie keeps its sight of the bot and follows it.
+        var chaser = Object.FindObjectsByType<Zombie>(FindObjectsSortMode.None).Last().GetComponent<AIPath>();
+        Assert.True((bot.transform.position - chaser.destination).sqrMagnitude < 0.01f);
         One<Zombie>().transform.position = bot.transform.position;
         Program.Execute("wait 0.1");
         Assert.Equal(PlayerState.Dead, bot.State);
@@ -163,14 +166,21 @@ public class SoloTests
         var zombie = One<Zombie>();
         zombie.KillImmediately(null);
         Program.Execute("wait 3.5");
+        // The head and the player on the map's first row, a map zombie between them and the first tile.
         var head = One<ZombieHead>();
-        Player.transform.position = head.transform.position + new Vector3(-1.2f, -head.transform.position.y, 0);
-        One<Bot>().transform.position = Player.transform.position + new Vector3(5, 0, 0);
+        head.transform.position = new Vector3(-1, head.transform.position.y, 3);
+        Player.transform.position = new Vector3(-2.2f, 0, 3);
+        Reveal(17, UnitType.Zombie);
+        var mapZombie = Object.FindObjectsByType<Zombie>(FindObjectsSortMode.None).Last();
+        mapZombie.transform.position = new Vector3(1.6f, 0, 3);
         Program.Execute("move 1 0 0.2");
         Program.Execute("wait 0.3");
         Assert.Equal(1, kicks);
-        Assert.Equal(PlayerState.Dead, One<Bot>().State);
+        Assert.Equal(Zombie.EnemyState.Dead, mapZombie.State);
         Assert.Equal(PlayerState.Search, Player.State);
+        // Its thrown body hits the tile, and 2 s later it sinks.
+        Program.Execute("wait 3.5");
+        Assert.True(mapZombie.transform.position.y < -2);
         Events.KickHead = null;
     }
 

@@ -66,19 +66,6 @@ public class UnitsTests
     }
 
     [Fact]
-    public void PlantShootsKillsThePlayerAndSinks()
-    {
-        var plant = Open<NetPlant>(UnitType.PlantShooter, 8);
-        Program.Execute("wait 1.1");
-        Assert.Equal(PlayerState.Dead, Player.State);
-        Assert.Equal(3, Object.FindObjectsByType<NetPlantProjectile>(FindObjectsSortMode.None).Length);
-        Program.Execute("wait 2");
-        Assert.True(plant.transform.position.y < -4);
-        Program.Execute("wait 3");
-        Assert.True(plant == null);
-    }
-
-    [Fact]
     public void MushroomOpensItsBoxKillsThePlayerAndGoes()
     {
         var mushroom = Open<NetMushroom>(UnitType.PlantExplosion, 9);
@@ -138,18 +125,22 @@ public class UnitsTests
     }
 
     [Fact]
-    public void KilledPlayerStopsAndRespawnsFiveSecondsLater()
+    public void PlantShootsKillsThePlayerWhoStopsAndRespawnsAndThePlantSinks()
     {
         var dead = -1;
         Action<int> onDead = num => dead = num;
         Events.PlayerDead += onDead;
-        Open<NetPlant>(UnitType.PlantShooter, 8);
+        var plant = Open<NetPlant>(UnitType.PlantShooter, 8);
         Program.Execute("wait 1.1");
         Assert.Equal(0, dead);
+        Assert.Equal(3, Object.FindObjectsByType<NetPlantProjectile>(FindObjectsSortMode.None).Length);
         var at = Player.transform.position;
         Program.Execute("move 1 0 1");
         Assert.Equal(at.x, Player.transform.position.x);
-        Program.Execute("wait 4.1");
+        Program.Execute("wait 1");
+        Assert.True(plant.transform.position.y < -4);
+        Program.Execute("wait 3.1");
+        Assert.True(plant == null);
         Assert.Equal(PlayerState.Search, Player.State);
         Assert.Equal(SpawnManager.Instance.GetSpawnPoint(0).position, Player.transform.position);
         Events.PlayerDead -= onDead;

@@ -157,12 +157,16 @@ namespace UnityEngine
             return s_Click == label;
         }
 
-        /// <summary>The screen's stand-in: each active root object with its tag and position, and the GUI buttons.</summary>
+        /// <summary>The screen's stand-in: each active root object with its tag and position, each shown text, and the GUI buttons.</summary>
         public static void Look()
         {
             foreach (var go in SceneObjects.Where(g => g.transform.parent == null && g.activeSelf))
             {
                 Console.WriteLine($"  {go.name} [{go.tag}] at {go.transform.position}");
+            }
+            foreach (var text in SceneObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.Components).OfType<TMPro.TMP_Text>())
+            {
+                Console.WriteLine($"  text {text.name}: {text.text.TrimEnd().Replace("\n", " / ")}");
             }
             if (s_GuiButtons.Count > 0)
             {
