@@ -9,13 +9,11 @@ namespace Unity.Netcode.Transports.UTP
     {
         public string RelayAddress { get; private set; }
         public ushort RelayPort { get; private set; }
-        public byte[] RelayAllocationId { get; private set; }
 
         public void SetHostRelayData(string ipAddress, ushort port, byte[] allocationIdBytes, byte[] key, byte[] connectionData)
         {
             RelayAddress = ipAddress;
             RelayPort = port;
-            RelayAllocationId = allocationIdBytes;
         }
     }
 }
