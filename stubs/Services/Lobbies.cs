@@ -116,7 +116,7 @@ namespace Unity.Services.Lobbies.Models
         public string Name { get; }
         public int MaxPlayers { get; }
         public bool IsPrivate { get; }
-        public string HostId { get; internal set; }
+        public string HostId { get; }
         public List<Player> Players { get; }
         public Dictionary<string, DataObject> Data { get; }
     }
