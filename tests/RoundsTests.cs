@@ -87,6 +87,24 @@ public class RoundsTests
     }
 
     [Fact]
+    public void KickedMineTouchedAgainExplodesBeforeItsTimer()
+    {
+        Host("mines");
+        foreach (var line in new[] { "move 0 -1 0.5", "move 1 0 3.75", "wait 0.2", "move 0 1 0.2", "move 0 -1 0.05" })
+        {
+            Program.Execute(line);
+        }
+        // Kicked north, it stops against the snow tiles, within reach.
+        var mine = Find("Mine 2").GetComponent<NetMine>();
+        Assert.True(((Unity.Netcode.NetworkVariable<bool>)SceneKit.Get(mine, "IsKicked")).Value);
+        Program.Execute("move 0 1 0.1");
+        // 0.35 s after the kick, before its 0.5 s timer.
+        Assert.True(mine == null);
+        Assert.Equal((1, 1), (players, zombies));
+        Unsubscribe();
+    }
+
+    [Fact]
     public void StaticCharacterRemovesAMineAndScores()
     {
         GameController.Mode = GameMode.None;
