@@ -193,6 +193,7 @@ public class Bot : MonoBehaviour, IState, IPlayer
         if (snow == null)
         {
             Debug.LogError("Snow not found!");
+            yield break;
         }
         State = PlayerState.Navigate;
         aiPath.destination = snow.transform.position;

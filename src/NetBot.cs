@@ -237,6 +237,7 @@ public class NetBot : NetworkBehaviour, IState, IPlayer
         if (snow == null)
         {
             Debug.LogError("Snow not found!");
+            yield break;
         }
 
         SetState(PlayerState.Navigate);

@@ -203,6 +203,8 @@ public class NetMapController : NetworkBehaviour
             {
                 return;
             }
+            // The item comes out once: a tile opened again lets out nothing more.
+            mapUnits[index] = UnitType.None;
             var go = Instantiate(mapConfig.GetPrefab(key));
             go.name += objectCounter++;
             var pos = trans.position;

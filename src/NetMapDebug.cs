@@ -95,6 +95,8 @@ public class NetMapDebug : NetworkBehaviour
         {
             return;
         }
+        // The item comes out once: a tile opened again lets out nothing more.
+        mapUnits[index] = UnitType.None;
 
         GameObject prefab = mapConfig.GetPrefab(unit);
         GameObject created = Instantiate(prefab);

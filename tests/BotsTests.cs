@@ -82,6 +82,18 @@ public class BotsTests
         Program.Execute("wait 0.1");
         Assert.Equal(PlayerState.Search, Bot.State.Value);
         Assert.Equal(MatchBots.FlagPlaces[0], Bot.GetComponent<AIPath>().destination);
+
+        // A bot that digs instead, with no snow left to find, waits in Search.
+        Bot.searchForFlag = false;
+        foreach (Transform tile in NetMapController.Instance.transform)
+        {
+            tile.gameObject.SetActive(false);
+        }
+        enemy.transform.position = Bot.transform.position;
+        Program.Execute("wait 0.1");
+        enemy.transform.position = new Vector3(-14, 0, 14);
+        Program.Execute("wait 0.1");
+        Assert.Equal(PlayerState.Search, Bot.State.Value);
     }
 
     [Fact]

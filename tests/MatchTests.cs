@@ -73,6 +73,9 @@ public class MatchTests
         Program.Execute("wait 1.2");
         Assert.False(tile.gameObject.activeSelf);
         Assert.Equal(scans + 1, AstarPath.active.ScanCount);
+        // A second digger finishing the same tile lets out nothing more.
+        Events.OnSnowDestroyed(MatchScene.Width + 2, 1);
+        Program.Execute("wait 0.1");
         var bonus = Object.FindObjectsByType<MapBonus>(FindObjectsSortMode.None).Single();
         Assert.Equal(new Vector3(tile.position.x, 0, tile.position.z), bonus.transform.position);
     }

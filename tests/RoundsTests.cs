@@ -154,6 +154,8 @@ public class RoundsTests
         Program.Execute("move 1 0 1");
         Program.Execute("move 0 1 0.1");
         Program.Execute("hold Interact 1.2");
+        // A second digger finishing the same tile lets out nothing more.
+        Events.OnSnowDestroyed(MatchScene.Width + 2, 1);
         Program.Execute("wait 1.2");
         Assert.False(map.GetChild(MatchScene.Width + 2).gameObject.activeSelf);
         Assert.True(map.GetChild(MatchScene.Width + 3).gameObject.activeSelf);

@@ -128,6 +128,13 @@ public class SoloTests
         Assert.Equal(PlayerState.Dead, bot.State);
         Program.Execute("wait 5");
         Assert.Equal(0f, bot.transform.position.z, 0);
+        // Caught again there by the map zombie, it respawns with no snow left to find and waits in Search.
+        foreach (Transform tile in NetMapController.Instance.transform)
+        {
+            tile.gameObject.SetActive(false);
+        }
+        Program.Execute("wait 5.1");
+        Assert.Equal(PlayerState.Search, bot.State);
         Events.OnSnowDestroyed = null;
     }
 
