@@ -165,6 +165,7 @@ public class NetZombie : NetworkBehaviour, IState, IZombie
         if ((transform.position - currentTarget.position).sqrMagnitude > chaseRadius * chaseRadius)
         {
             SetState(EnemyState.Idle);
+            return false;
         }
 
         //выпускаем луч из центра монстра до позиции игрока, бежим туда
@@ -310,6 +311,10 @@ public class NetZombie : NetworkBehaviour, IState, IZombie
     [Rpc(SendTo.ClientsAndHost)]
     void FreezeRpc()
     {
+        // A dead zombie is neither frozen nor counted.
+        if (State.Value == EnemyState.Dead)
+            return;
+
         // The RPC runs on every peer, so each one counts hits and reaches the fifth hit on its
         // own.
         hitCount += 1;
@@ -343,6 +348,10 @@ public class NetZombie : NetworkBehaviour, IState, IZombie
         started = false;
 
         yield return new WaitForSeconds(1f);
+
+        // Killed or squashed while frozen, it stays dead.
+        if (State.Value == EnemyState.Dead)
+            yield break;
 
         // The destination is reset to the current spot so pathing does not resume toward the old
         // target.

@@ -79,19 +79,19 @@ public class ObjectiveDelivery : MonoBehaviour
     }
 
     /// <summary>
-    /// Fires for any player's death, not only the carrier's; without a carried gift it only removes
-    /// the pickup.
+    /// Fires for any player's death; only the carrier's drops the gift, and without a carried gift
+    /// the pickup stays.
     /// </summary>
     private void OnPlayerDead(int playerNum)
     {
+        if (delivery == null || delivery.GetComponentInParent<IPlayer>().GetPlayerNumber() != playerNum)
+        {
+            return;
+        }
+
         if (objective != null)
         {
             Destroy(objective);
-        }
-        
-        if (delivery == null)
-        {
-            return;
         }
         objective = Instantiate(objectivePrefab);
         Vector3 point = delivery.transform.position;

@@ -107,9 +107,12 @@ public class BotsTests
         var zombie = Object.Instantiate(MatchUnits.Zombie(), Bot.transform.position, Quaternion.identity);
         zombie.GetComponent<SingleNodeBlocker>().manager = NetMapController.Instance.blockManager;
         zombie.GetComponent<NetworkObject>().Spawn();
+        // Shot as it catches the bot: it stays dead once the freeze is over, and a dead zombie freezes no more.
+        zombie.GetComponent<NetZombie>().Freeze();
 
         Program.Execute("wait 2.1");
         Assert.Equal(1, dead);
+        zombie.GetComponent<NetZombie>().Freeze();
         Assert.Equal(NetZombie.EnemyState.Dead, zombie.GetComponent<NetZombie>().State.Value);
         Assert.True(zombie.transform.position.y < -3.9f);
         Assert.Equal(PlayerState.Dead, Bot.State.Value);

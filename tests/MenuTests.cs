@@ -60,6 +60,10 @@ public class MenuTests
     public void DeliveryIsCarriedAndDroppedOnDeath()
     {
         Play("Delivery");
+        // The bot's deaths, before the pickup and while the player carries the gift, leave the gift alone.
+        var bot = All<Bot>().First();
+        bot.Kill();
+        Engine.Step();
         var gift = All<MapBonus>().Single(b => b.name == "Gift(Clone)").transform.position;
         Assert.Contains(NetMapController.Instance.transform.Cast<Transform>(), t => t.position.x == gift.x && t.position.z == gift.z);
         Player.transform.position = gift;
@@ -67,6 +71,8 @@ public class MenuTests
         Assert.Equal(1, Player.GetComponent<PlayerSlots>().head.childCount);
         var target = All<MapBonus>().Single(b => b.name == "GiftTarget(Clone)");
         Assert.NotEqual(gift, target.transform.position);
+        bot.Kill();
+        Assert.True(target.gameObject.activeSelf);
         Player.transform.position = gift + Vector3.right;
         Player.Kill();
         Engine.Step();
