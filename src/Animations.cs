@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Animations : MonoBehaviour
+public class Animations : Unity.Netcode.NetworkBehaviour
 {
     [SerializeField]
     private GameObject headIK;

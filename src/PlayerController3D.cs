@@ -28,6 +28,7 @@ public class PlayerController3D : MonoBehaviour, IState, IPlayer
     private Animations animations;
     private AbilityMelee abilityMelee;
     private Transform cameraTransform;
+    private PlayerState stateBeforeUI;
 
     void Start()
     {
@@ -77,8 +78,13 @@ public class PlayerController3D : MonoBehaviour, IState, IPlayer
     
     void OnShowUI(bool show)
     {
-        // Hiding the UI puts the player back in Search, even if it was Dead or Frozen.
-        State = show ? PlayerState.None : PlayerState.Search;
+        // Hiding the UI gives the player back the state it had when the UI was shown, so a dead
+        // or frozen player stays so.
+        if (show && State != PlayerState.None)
+        {
+            stateBeforeUI = State;
+        }
+        State = show ? PlayerState.None : stateBeforeUI;
     }
 
     void Update()

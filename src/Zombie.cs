@@ -75,6 +75,9 @@ public class Zombie : MonoBehaviour, IState
         yield return new WaitForSeconds(1);
         targets = GameObject.FindGameObjectsWithTag("Player");
         boxCollider.enabled = false;
+        // Killed while waking (Kill turns the trigger off), it stays dead.
+        if (!trigger.enabled)
+            yield break;
         State = EnemyState.Idle;
         prevPosition = transform.position;
     }
@@ -250,6 +253,13 @@ public class Zombie : MonoBehaviour, IState
 
     public void Freeze()
     {
+        if (State == EnemyState.Dead)
+            return;
+
+        // Leaving the chase is announced, as Kill does.
+        if (State == EnemyState.Chase)
+            Events.ChasePlayer?.Invoke(this, false);
+
         State = EnemyState.Freeze;
 
         animations.Walk(false);
@@ -266,6 +276,10 @@ public class Zombie : MonoBehaviour, IState
 
     void Stun()
     {
+        // Leaving the chase is announced, as Kill does.
+        if (State == EnemyState.Chase)
+            Events.ChasePlayer?.Invoke(this, false);
+
         State = EnemyState.Freeze;
         ShowHit(true);
 
@@ -281,6 +295,10 @@ public class Zombie : MonoBehaviour, IState
     {
         yield return new WaitForSeconds(1f);
 
+        // Killed meanwhile, it stays dead.
+        if (State == EnemyState.Dead)
+            yield break;
+
         aiPath.destination = transform.position;
         aiPath.enabled = true;
         State = EnemyState.Idle;
@@ -293,6 +311,10 @@ public class Zombie : MonoBehaviour, IState
         ShowHit(false);
 
         yield return new WaitForSeconds(0.3f);
+
+        // Killed meanwhile, it stays dead.
+        if (State == EnemyState.Dead)
+            yield break;
 
         aiPath.destination = transform.position;
         aiPath.enabled = true;
@@ -319,14 +341,12 @@ public class Zombie : MonoBehaviour, IState
     void UpdateHealth(float damage)
     {
         Health -= damage;
-        // At zero health the body is sunk with no head launch and without Kill's cleanup or
-        // removal event.
+        // At zero health the zombie is killed, its head launched and its body sunk.
         if (Health <= 0)
         {
-            State = EnemyState.Dead;
             // Stops the WaitStun that Hit has just started, so the dead zombie does not wake again.
             StopAllCoroutines();
-            StartCoroutine(AnimateAndKill(default));
+            KillImmediately(default);
         }
     }
 

@@ -42,6 +42,10 @@ public class SoloTests
         Events.StartGame();
         Assert.Equal(new Vector3(-8, 0, -3), Player.transform.position);
         Player.Kill();
+        // Dead it stays, when the UI is shown and hidden again.
+        Events.OnShowUI(true);
+        Events.OnShowUI(false);
+        Assert.Equal(PlayerState.Dead, Player.State);
         Program.Execute("wait 5.2");
         Assert.Equal((0, PlayerState.Search), (respawned, Player.State));
         Events.PlayerRespawned = null;
@@ -77,17 +81,26 @@ public class SoloTests
         Assert.Equal(Knight.EnemyState.Idle, knight.State);
         knight.transform.position = new Vector3(-8, 0, 6);
         var zombie = One<Zombie>();
+        var chases = new System.Collections.Generic.List<bool>();
+        Events.ChasePlayer += (z, on) => chases.Add(on);
         for (int i = 0; i < 5; i++)
         {
             zombie.transform.position = new Vector3(-6.6f, 0, -3);
             Program.Execute("press Click");
+            // A stun ends the chase.
+            Assert.False(chases.Last());
             Program.Execute("wait 0.5");
         }
         Assert.Equal(Zombie.EnemyState.Dead, zombie.State);
+        Assert.Equal("Untagged", zombie.gameObject.tag);
         Assert.True(One<ZombieHead>().gameObject.activeSelf);
         Program.Execute("wait 3");
         Assert.True(zombie.transform.position.y < -4);
         Assert.Equal(PlayerState.Search, Player.State);
+        // A shot at the body freezes it no more.
+        zombie.Freeze();
+        Assert.Equal(Zombie.EnemyState.Dead, zombie.State);
+        Events.ChasePlayer = null;
     }
 
     [Fact]
@@ -188,6 +201,8 @@ public class SoloTests
         // Its thrown body hits the tile, and 2 s later it sinks.
         Program.Execute("wait 3.5");
         Assert.True(mapZombie.transform.position.y < -2);
+        // Killed while waking, it stays dead.
+        Assert.Equal(Zombie.EnemyState.Dead, mapZombie.State);
         Events.KickHead = null;
     }
 
