@@ -140,6 +140,11 @@ public class NetBot : NetworkBehaviour, IState, IPlayer
             return;
         }
 
+        if (State.Value == PlayerState.Dead)
+        {
+            return;
+        }
+
         if (State.Value == PlayerState.Freeze)
         {
             freezeTimeout += Time.deltaTime;
@@ -264,6 +269,7 @@ public class NetBot : NetworkBehaviour, IState, IPlayer
         Debug.Log("Bot :: SearchForFlags");
 
         var closestDistance = 10000f;
+        flagTarget = null;
 
         foreach (var currFlag in allFlags)
         {

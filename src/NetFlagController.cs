@@ -31,6 +31,15 @@ public class NetFlagController : NetworkBehaviour
         NetworkManager.Singleton.OnClientConnectedCallback += OnClientConnectedCallback;
     }
 
+    public override void OnDestroy()
+    {
+        if (NetworkManager.Singleton != null)
+        {
+            NetworkManager.Singleton.OnClientConnectedCallback -= OnClientConnectedCallback;
+        }
+        base.OnDestroy();
+    }
+
     private void OnClientConnectedCallback(ulong clientId)
     {
         if (NetworkManager.Singleton.LocalClientId != clientId)

@@ -116,8 +116,12 @@ public class PlayerController : MonoBehaviour, IState, IPlayer
         moveInput = new Vector3(input.x, 0, input.y);
         moveInput = Vector3.ClampMagnitude(moveInput, 1f);
 
-        // Gravity keeps building even while idle, and is only applied when the player actually
-        // moves.
+        // Gravity builds from rest once the player stands on the ground, and is only applied when
+        // the player actually moves.
+        if (controller.isGrounded && playerVelocity.y < 0)
+        {
+            playerVelocity.y = 0;
+        }
         playerVelocity.y += gravityValue * Time.deltaTime;
         if (interact.isInteracting || moveInput == Vector3.zero)
         {

@@ -19,8 +19,7 @@ public class PlayerEmotions : MonoBehaviour
     private bool isDead = false;
     void Start()
     {
-        // Death and respawn events are not filtered by player number, so every player's face
-        // reacts to any player.
+        // Death and respawn events carry a player number: the face reacts only to its own player.
         Events.PlayerDead += OnPlayerDead;
         Events.PlayerRespawned += OnPlayerRespawned;
         Events.ChasePlayer += Chased;
@@ -35,12 +34,16 @@ public class PlayerEmotions : MonoBehaviour
 
     private void OnPlayerRespawned(int num)
     {
+        if (num != GetComponent<IPlayer>().GetPlayerNumber())
+            return;
         isDead = false;
-        SetScared(false);        
+        SetScared(chasedZombies.Count > 0);        
     }
 
     private void OnPlayerDead(int num)
     {
+        if (num != GetComponent<IPlayer>().GetPlayerNumber())
+            return;
         isDead = true;
         SetScared(true);    
     }

@@ -86,6 +86,8 @@ public class UIMenu : MonoBehaviour {
     }
     
     public void ShowShopScreen() {
+        // A fade-out still running would hide the shop again when it ends.
+        uiShop.canvasGroup.DOKill();
         uiPreparation.transform.DOScale(Vector3.one * 0.5f, 0.3f);
         uiShop.gameObject.SetActive(true);
         // Shop starts at scale 2 and alpha 0 so it zooms in from large to 1 while fading in over

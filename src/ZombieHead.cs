@@ -35,9 +35,8 @@ public class ZombieHead : MonoBehaviour
         transform.SetParent(null);
         gameObject.SetActive(true);
 
-        // The int Random.Range excludes the upper bound, so both parts are always 0 and the axis
-        // is zero.
-        Vector3 spinAxis = new Vector3(Random.Range(0, 1), 0, Random.Range(0, 1));
+        // A random spin axis in the horizontal plane.
+        Vector3 spinAxis = new Vector3(Random.Range(0f, 1f), 0, Random.Range(0f, 1f));
         Utils.Push(gameObject, launchedObject, pushForce, 10, true, spinAxis, spinSpeed);
     }
 

@@ -42,6 +42,8 @@ namespace DG.Tweening
             return this;
         }
 
+        internal static int Kill(UnityEngine.Object target) => s_Running.RemoveAll(t => t.target == target);
+
         private static void TickAll()
         {
             foreach (var tween in s_Running.ToArray())
@@ -94,6 +96,9 @@ namespace DG.Tweening
             var start = target.localScale;
             return new Tween(target, duration, t => target.localScale = Vector3.Lerp(start, endValue, t));
         }
+
+        /// <summary>Stops the target's running tweens where they are; their onComplete does not run.</summary>
+        public static int DOKill(this Component target) => Tween.Kill(target);
 
         public static Tween DOFade(this CanvasGroup target, float endValue, float duration)
         {

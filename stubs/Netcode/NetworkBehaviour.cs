@@ -28,6 +28,10 @@ namespace Unity.Netcode
         {
         }
 
+        public virtual void OnDestroy()
+        {
+        }
+
         // Gives each NetworkVariable of this behaviour its owner, for the write checks.
         internal void BindVariables()
         {
