@@ -8,8 +8,9 @@ public static class MatchUnits
     private const int EnemyLayer = 10;
 
     /// <summary>
-    /// The units and their counts. The map hides them in this order at random cells; with the start's seed the
-    /// tiles example/units.txt digs hide a soft bonus, the shovel, a zombie, a mushroom and a plant.
+    /// The units and their counts. The map hides them in this order at random cells under standing snow; with the
+    /// start's seed the tiles example/units.txt and example/plant.txt dig hide soft bonuses, a zombie, the shovel, a
+    /// mushroom and a plant.
     /// </summary>
     public static MapConfigSO.Unit[] Units() => new[]
     {

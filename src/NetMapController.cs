@@ -52,8 +52,8 @@ public class NetMapController : NetworkBehaviour
             {
                 GetData();
             }
-            FillData();
             ClearSnowOnRespawnPoints();
+            FillData();
         }
         TotalBoxes = BoxOnMap;
     }
@@ -158,8 +158,8 @@ public class NetMapController : NetworkBehaviour
         int GetFreeRandomIndex()
         {
             int randomPos = Random.Range(0, total);
-            // Pick random positions until an Empty unit cell is selected
-            while (mapUnits[randomPos] != UnitType.None)
+            // Pick random positions until an Empty unit cell under standing snow is selected
+            while (mapUnits[randomPos] != UnitType.None || !bMap[randomPos])
             {
                 randomPos = Random.Range(0, total);
             }

@@ -30,6 +30,8 @@ public class MatchTests
         Host();
         var units = (UnitType[])SceneKit.Get(Map, "mapUnits");
         Assert.Equal(5, units.Count(u => u == UnitType.BonusSoft));
+        // Every unit hides under standing snow.
+        Assert.All(Enumerable.Range(0, units.Length).Where(i => units[i] != UnitType.None), i => Assert.True(Tile(i).gameObject.activeSelf));
         Assert.False(Tile(0).gameObject.activeSelf);
         Assert.True(Tile(MatchScene.Width).gameObject.activeSelf);
         // Tiles on the spawn points in the last row are cleared.

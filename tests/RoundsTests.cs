@@ -125,15 +125,16 @@ public class RoundsTests
     public void BricksOpenSnowOrSquashAndCoinsArePickedUp()
     {
         Host("bricks");
-        int scans = AstarPath.active.ScanCount;
         Program.Execute("wait 1.2");
-        var brick = Object.FindObjectsByType<NetBrick>(FindObjectsSortMode.None).First();
+        // The brick still falling comes down on a snow tile.
+        var brick = Object.FindObjectsByType<NetBrick>(FindObjectsSortMode.None).First(b => b.transform.position.y > 1);
         var tile = NetMapController.Instance.transform.Cast<Transform>().First(t => t.position.x == brick.transform.position.x && t.position.z == brick.transform.position.z);
+        Assert.True(tile.GetComponent<Collider>().enabled);
+        int scans = AstarPath.active.ScanCount;
+        Program.Execute("wait 1");
         Assert.False(tile.GetComponent<Collider>().enabled);
         Assert.Equal(scans + 1, AstarPath.active.ScanCount);
         Assert.False(brick.GetComponent<Renderer>().enabled);
-        Program.Execute("wait 2");
-        Assert.True(brick == null);
 
         // A coin in the player's way is picked up; a brick dropped on the player squashes it.
         var coins = Object.FindObjectsByType<NetCoin>(FindObjectsSortMode.None).Where(c => c.transform.position.x < 0).ToList();
@@ -143,6 +144,7 @@ public class RoundsTests
         SceneKit.Set(Find("BrickSpawner").GetComponent<NetObjectSpawner>(), "map", player.transform);
         Program.Execute("wait 2.5");
         Assert.Equal(PlayerState.Dead, PlayerState);
+        Assert.True(brick == null);
         Unsubscribe();
     }
 
