@@ -105,7 +105,9 @@ public class Knight : MonoBehaviour
             // followed.
             aiPath.destination = transform.position;
             aiPath.enabled = true;
-            State = EnemyState.Idle;
+            // A stunned, frozen or still waking knight keeps its state: its own wait ends it.
+            if (State != EnemyState.Freeze && State != EnemyState.Dead)
+                State = EnemyState.Idle;
         }
     }
 

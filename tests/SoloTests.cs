@@ -77,6 +77,10 @@ public class SoloTests
         Program.Execute("move 1 0 0.02");
         Program.Execute("press Click");
         Assert.Equal(Knight.EnemyState.Freeze, knight.State);
+        // The UI shown and hidden again does not cut the stun short.
+        Events.OnShowUI(true);
+        Events.OnShowUI(false);
+        Assert.Equal(Knight.EnemyState.Freeze, knight.State);
         Program.Execute("wait 0.5");
         Assert.Equal(Knight.EnemyState.Idle, knight.State);
         knight.transform.position = new Vector3(-8, 0, 6);
