@@ -170,6 +170,11 @@ public class NetMapController : NetworkBehaviour
         {
             for (int j = 0; j < mapConfig.units[i].count; j++)
             {
+                // With no empty cell under standing snow left, the rest of the units stay out.
+                if (!Enumerable.Range(0, total).Any(c => bMap[c] && mapUnits[c] == UnitType.None))
+                {
+                    return;
+                }
                 int index = GetFreeRandomIndex();
                 mapUnits[index] = mapConfig.units[i].type;
                 Debug.DrawLine(transform.GetChild(index).position, transform.GetChild(index).position + Vector3.up * 5, Color.black, 10f);

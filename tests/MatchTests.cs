@@ -40,8 +40,11 @@ public class MatchTests
         Assert.DoesNotContain("Host", Engine.GuiButtons);
     }
 
-    [Fact]
-    public void RandomizedMapIsGenerated()
+    [Theory]
+    [InlineData(0.5f)]
+    // Fewer tiles stand than there are units: each standing tile hides one, and the host goes on.
+    [InlineData(0.2f)]
+    public void RandomizedMapIsGenerated(float density)
     {
         GameController.Mode = GameMode.None;
         Scenes.Build("match");
@@ -51,9 +54,12 @@ public class MatchTests
         }
         Engine.Step();
         SceneKit.Set(Map, "randomizeMap", true);
+        SceneKit.Set(Map, "randomizeMapDensity", density);
         Program.Execute("click Host");
         Assert.Equal(MatchScene.Width * MatchScene.Height, Map.transform.childCount);
-        Assert.InRange(Map.BoxOnMap, 10, 54);
+        Assert.InRange(Map.BoxOnMap, 5, 54);
+        var units = (UnitType[])SceneKit.Get(Map, "mapUnits");
+        Assert.Equal(System.Math.Min(Map.BoxOnMap, 22), units.Count(u => u != UnitType.None));
     }
 
     [Fact]
