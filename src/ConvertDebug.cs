@@ -3,7 +3,7 @@ using UnityEngine;
 public class ConvertDebug : MonoBehaviour
 {
     [ContextMenu("Check")]
-    void Xheck()
+    void Check()
     {
         int x = 1;
         int xx = 12;

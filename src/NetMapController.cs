@@ -138,14 +138,14 @@ public class NetMapController : NetworkBehaviour
         {
             GameController.Instance.AddScore(playerNum);
         }
-        StartCoroutine(RebuidNavMesh(index));
+        StartCoroutine(RebuildNavMesh(index));
     }
 
-    IEnumerator RebuidNavMesh(int index)
+    IEnumerator RebuildNavMesh(int index)
     {
         DestroySnow(index);
         yield return null;
-        AstarPath.active.Scan(); // rebuid
+        AstarPath.active.Scan(); // rebuild
         OpenSnow(index);
     }
 

@@ -80,7 +80,7 @@ public class UnityLobby : MonoBehaviour
             // must be signed out first; on first start this does nothing.
             SwitchProfileIfNecessary(profileName);
             
-            await InitialzeUnityServices(profileName);
+            await InitializeUnityServices(profileName);
             
             await AuthenticationService.Instance.SignInAnonymouslyAsync();
 
@@ -114,7 +114,7 @@ public class UnityLobby : MonoBehaviour
         }
     }
     
-    private static async Task InitialzeUnityServices(string profileName)
+    private static async Task InitializeUnityServices(string profileName)
     {
         try
         {
