@@ -10,22 +10,22 @@ public class Animations : Unity.Netcode.NetworkBehaviour
 
     private int isRun = Animator.StringToHash("Run");
     private int isWalk = Animator.StringToHash("Walk");
-    private Animator controller;
+    private Animator animator;
     private bool lastRunState;
 
     private void Awake()
     {
-        controller = GetComponentInChildren<Animator>();
+        animator = GetComponentInChildren<Animator>();
     }
 
     public void Run(bool state)
     {
-        controller.SetBool(isRun, state);
+        animator.SetBool(isRun, state);
     }
 
     public void Walk(bool state)
     {
-        controller.SetBool(isWalk, state);
+        animator.SetBool(isWalk, state);
     }
 
     public void PullHead(GameObject launchedObject)
@@ -52,6 +52,6 @@ public class Animations : Unity.Netcode.NetworkBehaviour
     private void RunServerRpc(bool run)
     {
         NetLogger.Log($"RunServerRpc : ", color:"green");
-        controller.SetBool(isRun, run);
+        animator.SetBool(isRun, run);
     }
 }

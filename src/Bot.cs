@@ -58,7 +58,7 @@ public class Bot : MonoBehaviour, IState, IPlayer
     private GameObject renderers;
     private PlayerState prevState;
 
-    public float ssp;
+    public float sqrSpeed;
 
     private void Start()
     {
@@ -337,7 +337,7 @@ public class Bot : MonoBehaviour, IState, IPlayer
     private void CalculateSpeed()
     {
         float sqrMagnitude = (transform.position - prevPosition).sqrMagnitude;
-        ssp = sqrMagnitude;
+        sqrSpeed = sqrMagnitude;
         prevPosition = transform.position;
         // Counts as moving if the bot moved more than 0.01 units since the last frame.
         animations.Run(sqrMagnitude > 0.0001f);

@@ -15,10 +15,10 @@ public class ConvertDebug : MonoBehaviour
         int xxxL = xxx % 1000;
         print(xL + " " + xxL + " " + xxxL);
 
-        int xx2 = (x - xL) / 1000;
-        int xxx2 = (xx - xxL) / 1000;
-        int xxx3 = (xxx - xxxL) / 1000;
+        int xH = (x - xL) / 1000;
+        int xxH = (xx - xxL) / 1000;
+        int xxxH = (xxx - xxxL) / 1000;
 
-        print(xx2 + " " + xxx2 + " " + xxx3);
+        print(xH + " " + xxH + " " + xxxH);
     }
 }

@@ -17,47 +17,47 @@ public class Finder : MonoBehaviour
     /// </summary>
     public GameObject FindTarget()
     {
-        GameObject[] biomes = new GameObject[4];
+        GameObject[] hits = new GameObject[4];
         float minDistance = float.MaxValue;
         // A ray that misses reports float.MaxValue, so it never wins over a real hit.
-        float dt = 0;
+        float dist = 0;
         GameObject found = null;
-        biomes[0] = GetObjectFrom(-transform.right, out dt);
-        if (dt < minDistance)
+        hits[0] = GetObjectFrom(-transform.right, out dist);
+        if (dist < minDistance)
         {
-            minDistance = dt;
-            found = biomes[0];
+            minDistance = dist;
+            found = hits[0];
         }
-        biomes[1] = GetObjectFrom(transform.right, out dt);
-        if (dt < minDistance)
+        hits[1] = GetObjectFrom(transform.right, out dist);
+        if (dist < minDistance)
         {
-            minDistance = dt;
-            found = biomes[1];
+            minDistance = dist;
+            found = hits[1];
         }
-        biomes[2] = GetObjectFrom(transform.forward, out dt);
-        if (dt < minDistance)
+        hits[2] = GetObjectFrom(transform.forward, out dist);
+        if (dist < minDistance)
         {
-            minDistance = dt;
-            found = biomes[2];
+            minDistance = dist;
+            found = hits[2];
         }
-        biomes[3] = GetObjectFrom(-transform.forward, out dt);
-        if (dt < minDistance)
+        hits[3] = GetObjectFrom(-transform.forward, out dist);
+        if (dist < minDistance)
         {
-            minDistance = dt;
-            found = biomes[3];
+            minDistance = dist;
+            found = hits[3];
         }
 
         if (found == null)
         {
             // The fallback compares squared distances; it only runs when no ray hit, so the two
             // units are never compared with each other.
-            GameObject[] forSearch = GameObject.FindGameObjectsWithTag("Snow");
-            foreach (GameObject s in forSearch)
+            GameObject[] snowTiles = GameObject.FindGameObjectsWithTag("Snow");
+            foreach (GameObject s in snowTiles)
             {
-                dt = (transform.position - s.transform.position).sqrMagnitude;
-                if (dt < minDistance)
+                dist = (transform.position - s.transform.position).sqrMagnitude;
+                if (dist < minDistance)
                 {
-                    minDistance = dt;
+                    minDistance = dist;
                     found = s;
                 }
             }

@@ -29,8 +29,8 @@ public class Mushroom : MonoBehaviour
         yield return new WaitForSeconds(timeout);
         // Collider and renderers are hidden at once, and the object lives 2 s more for the effect.
         GetComponent<BoxCollider>().enabled = false;
-        foreach (var fx in GetComponentsInChildren<Renderer>())
-            fx.enabled = false;
+        foreach (var renderer in GetComponentsInChildren<Renderer>())
+            renderer.enabled = false;
         Destroy(this.gameObject, 2);
 
         pfx.SetActive(true);

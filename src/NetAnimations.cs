@@ -30,9 +30,9 @@ public class NetAnimations : NetworkBehaviour
         if (IsServer)
         {
             // Horizontal speed only, so falling or jumping does not count as running.
-            var velocity = new Vector3(controller.velocity.x, 0, controller.velocity.z).sqrMagnitude;
+            var sqrSpeed = new Vector3(controller.velocity.x, 0, controller.velocity.z).sqrMagnitude;
             // Only the server decides the Run flag; it reaches clients through NetworkAnimator.
-            animator.SetBool(isRun, velocity > 0.00001f);
+            animator.SetBool(isRun, sqrSpeed > 0.00001f);
         }
     }
     

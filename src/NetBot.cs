@@ -327,22 +327,22 @@ public class NetBot : NetworkBehaviour, IState, IPlayer
 
     private IEnumerator FleeFromZombie(GameObject zombie)
     {
-        var furthestNodes = FleePath.Construct(transform.position, zombie.transform.position, Mathf.RoundToInt(fleeDistance * 1000));
-        furthestNodes.traversalConstraint.traversalProvider = traversalProvider;
-        furthestNodes.aimStrength = 1;
-        furthestNodes.spread = 2000;
+        var path = FleePath.Construct(transform.position, zombie.transform.position, Mathf.RoundToInt(fleeDistance * 1000));
+        path.traversalConstraint.traversalProvider = traversalProvider;
+        path.aimStrength = 1;
+        path.spread = 2000;
 
-        AstarPath.StartPath(furthestNodes);
+        AstarPath.StartPath(path);
 
-        furthestNodes.BlockUntilCalculated();
-        if (furthestNodes.error)
+        path.BlockUntilCalculated();
+        if (path.error)
         {
             Debug.Log("No path was found");
             yield break;
         }
 
-        Debug.Log($"A path was found with {furthestNodes.vectorPath.Count} nodes");
-        aiPath.SetPath(furthestNodes);
+        Debug.Log($"A path was found with {path.vectorPath.Count} nodes");
+        aiPath.SetPath(path);
 
         while (!aiPath.reachedDestination)
         {

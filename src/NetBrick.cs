@@ -39,14 +39,14 @@ public class NetBrick : NetworkBehaviour
             return;
         }
         
-        var repaintNeeded = false;
+        var rescanNeeded = false;
 
         if (collision.gameObject.CompareTag("Snow"))
         {
             var indexOfSnow = collision.transform.GetSiblingIndex();
             Events.OpenSnow?.Invoke(indexOfSnow);
 
-            repaintNeeded = true;
+            rescanNeeded = true;
             DestroyRpc();
         }
         else if (collision.gameObject.TryGetComponent(out IState _))
@@ -58,7 +58,7 @@ public class NetBrick : NetworkBehaviour
             DestroyRpc();
         }
         
-        if(repaintNeeded)
+        if(rescanNeeded)
         {
             AstarPath.active.Scan();
         }

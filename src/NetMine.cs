@@ -177,8 +177,8 @@ public class NetMine : NetworkBehaviour
         {
             NetLogger.Log($"PushRpc {prey.name}", "orange");
             // Read before the kill, which may untag the prey.
-            var p = prey.CompareTag("Player");
-            var e = prey.CompareTag("Enemy");
+            var isPlayer = prey.CompareTag("Player");
+            var isEnemy = prey.CompareTag("Enemy");
             // Enemies use KillImmediately with this mine as the source; players use plain Kill.
             if (prey.CompareTag("Enemy"))
             {
@@ -191,11 +191,11 @@ public class NetMine : NetworkBehaviour
 
             // Points go to the other side: a player hit scores for zombies, an enemy hit for
             // players.
-            if (p)
+            if (isPlayer)
             {
                 Events.AddPointToZombie?.Invoke();
             }
-            if (e)
+            if (isEnemy)
             {
                 Events.AddPointToPlayer?.Invoke();
             }
@@ -241,9 +241,9 @@ public class NetMine : NetworkBehaviour
     /// </summary>
     public void DestroyDelayed()
     {
-        StartCoroutine(WaitAndDestroy2());
+        StartCoroutine(WaitAndDespawn());
     }
-    IEnumerator WaitAndDestroy2()
+    IEnumerator WaitAndDespawn()
     {
         yield return new WaitForSeconds(1f);
         mineSpawner.Mines.Remove(this);

@@ -127,7 +127,7 @@ public class NetZombie : NetworkBehaviour, IState, IZombie
     void CheckClosestTarget()
     {
         // Distances are compared squared to skip the square root. An idleRadius of 6 gives 36.
-        var closestSqrtPos = idleRadius * idleRadius;
+        var closestSqrDist = idleRadius * idleRadius;
         Transform t = null;
 
         foreach (var target in targets)
@@ -135,10 +135,10 @@ public class NetZombie : NetworkBehaviour, IState, IZombie
             var sqrDist = (transform.position - target.transform.position).sqrMagnitude;
 
             //задача позволить зомби обнаружить игрока, если тот попал в его окно видимости
-            if (sqrDist < closestSqrtPos)
+            if (sqrDist < closestSqrDist)
             {
                 //выделяем ближайшую цель
-                closestSqrtPos = sqrDist;
+                closestSqrDist = sqrDist;
                 t = target.transform;
 
                 // The state becomes Chase as soon as any player is within idleRadius, even before

@@ -81,19 +81,19 @@ public class ObjectiveController : MonoBehaviour
     private int CalculateTotalReward()
     {
         float reward = 0f;
-        float counter = 1;
+        float multiplier = 1;
         int count = 0;
         foreach (var item in objectives)
         {
-            int obj = objectivesData.GetReward(item.Key);
+            int objectiveReward = objectivesData.GetReward(item.Key);
             // The first objective is never multiplied, so with one objective the reward is just
             // its own value.
             if (count > 0)
             {
-                counter += objectivesData.countMultiplier;
-                reward *= counter;
+                multiplier += objectivesData.countMultiplier;
+                reward *= multiplier;
             }
-            reward += obj;
+            reward += objectiveReward;
             count++;
         }
         

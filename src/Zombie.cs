@@ -219,9 +219,9 @@ public class Zombie : MonoBehaviour, IState
         Destroy(gameObject, 5);
         gameObject.tag = "Untagged";
 
-        var details = GetComponentInChildren<ColissionCollector>();
+        var collisionCollector = GetComponentInChildren<ColissionCollector>();
         // Once the ragdoll part hits something, the body is frozen and sunk 2 s later.
-        details.CollisionEntered += CollisionEntered;
+        collisionCollector.CollisionEntered += CollisionEntered;
 
         Events.EnemyRemoved?.Invoke(gameObject);
     }
