@@ -43,8 +43,7 @@ public class NetBrick : NetworkBehaviour
 
         if (collision.gameObject.CompareTag("Snow"))
         {
-            var indexOfSnow = collision.transform.GetSiblingIndex();
-            Events.OpenSnow?.Invoke(indexOfSnow);
+            Events.OpenSnow?.Invoke(collision.transform.GetSiblingIndex());
 
             rescanNeeded = true;
             DestroyRpc();

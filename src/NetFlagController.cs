@@ -117,8 +117,7 @@ public class NetFlagController : NetworkBehaviour
     private void CaptureFlag(int flagNum, int playerNum)
     {
         NetLogger.Log("NetFlagController :: CaptureFlag: " + flagNum +" | "+ playerNum, "yellow");
-        Material mat = colorConfig.GetPlayerMaterial(playerNum);
-        flags[flagNum].Capture(mat, playerNum);
+        flags[flagNum].Capture(colorConfig.GetPlayerMaterial(playerNum), playerNum);
         CheckForEndGame();
     }
 

@@ -125,9 +125,7 @@ public class NetInteract : NetworkBehaviour
         else if (diggedObject != null)
         {
             HideInteract();
-            int idx = diggedObject.transform.GetSiblingIndex();
-            int playerId = player.GetPlayerNumber();
-            DestroySnow(idx, playerId);
+            DestroySnow(diggedObject.transform.GetSiblingIndex(), player.GetPlayerNumber());
             diggedObject = null;
         }
     }

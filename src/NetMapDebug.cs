@@ -98,8 +98,7 @@ public class NetMapDebug : NetworkBehaviour
         // The item comes out once: a tile opened again lets out nothing more.
         mapUnits[index] = UnitType.None;
 
-        GameObject prefab = mapConfig.GetPrefab(unit);
-        GameObject created = Instantiate(prefab);
+        GameObject created = Instantiate(mapConfig.GetPrefab(unit));
         Vector3 createPos = snow.position;
         // Items sit on the ground plane no matter how high the snow tile is.
         createPos.y = 0;

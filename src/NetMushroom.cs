@@ -74,8 +74,7 @@ public class NetMushroom : NetworkBehaviour
             {
                 // The snow hole is identified by its sibling index under its parent, so that order
                 // must stay the same on every peer.
-                var sibling = col.transform.GetSiblingIndex();
-                Events.OpenSnow?.Invoke(sibling);
+                Events.OpenSnow?.Invoke(col.transform.GetSiblingIndex());
                 isHolesOpen = true;
             }
             else if (col.TryGetComponent<IState>(out var _))

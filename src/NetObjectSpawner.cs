@@ -51,8 +51,7 @@ public class NetObjectSpawner : NetworkBehaviour
         if (gridAllign)
         {
             // Picks a random child of map; map must have at least one child.
-            var num = Random.Range(0, map.childCount);
-            var pos = map.GetChild(num).position;
+            var pos = map.GetChild(Random.Range(0, map.childCount)).position;
             // Grid positions take the spawner's height, not the tile's.
             pos.y = transform.position.y;
             return pos;

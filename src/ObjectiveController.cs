@@ -100,8 +100,7 @@ public class ObjectiveController : MonoBehaviour
         // add modifiers
         foreach (var item in modifiers)
         {
-            int mod = modifiersData.GetReward(item.Key);
-            reward += mod;
+            reward += modifiersData.GetReward(item.Key);
         }
         
         return Mathf.RoundToInt(reward);

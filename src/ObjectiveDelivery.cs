@@ -34,8 +34,7 @@ public class ObjectiveDelivery : MonoBehaviour
     {
         objective = Instantiate(objectivePrefab);
         // The pickup spawns at a free map point; the target is placed separately on first pickup.
-        Vector3 point = NetMapController.Instance.GetFreeIndex(true);
-        objective.transform.position = point;        
+        objective.transform.position = NetMapController.Instance.GetFreeIndex(true);        
     }
     
     private void CreateTarget()
@@ -48,8 +47,7 @@ public class ObjectiveDelivery : MonoBehaviour
         }
         
         target = Instantiate(targetObjectivePrefab);
-        Vector3 point = NetMapController.Instance.GetFreeIndex(true);
-        target.transform.position = point;       
+        target.transform.position = NetMapController.Instance.GetFreeIndex(true);       
     }
     
     private void OnItemTaken(UnitType type, GameObject player)

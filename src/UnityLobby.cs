@@ -166,7 +166,7 @@ public class UnityLobby : MonoBehaviour
         
         // Relay data must be set on the transport before StartHost, or the host would not listen
         // through the relay.
-        m_UnityTransport.SetHostRelayData(normalizedAddress, (ushort)endpoint.Port, allocation.AllocationIdBytes, allocation.Key, allocation.ConnectionData);
+        m_UnityTransport.SetHostRelayData(normalizedAddress, endpoint.Port, allocation.AllocationIdBytes, allocation.Key, allocation.ConnectionData);
         
         Debug.Log($"Initialized Relay Host and received join code: {relayJoinCode}");
         

@@ -48,8 +48,7 @@ public class ZombieHead : MonoBehaviour
             if (other.gameObject == kickedPlayer)
                 return;
 
-            const string dbg = "OnTriggerEnter ";
-            Debug.Log(dbg + other.gameObject.name, other.gameObject);
+            Debug.Log("OnTriggerEnter " + other.gameObject.name, other.gameObject);
 
             if (other.gameObject.TryGetComponent(out IState obj))
             {
