@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Pathfinding;
 using Unity.Netcode;
@@ -149,5 +150,28 @@ public class BotsTests
         Assert.Same(Colour(0), Flag(0).GetComponentInChildren<Renderer>().material);
         Assert.Equal(new[] { 1, 1, 0, 0 }, flagsPerPlayer);
         Events.RoundOver -= onOver;
+    }
+
+    [Fact]
+    public void FlagsModeWithThePlayerIdleTheBotCapturesBothFlagsAndWins()
+    {
+        var output = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            GameController.Mode = GameMode.None;
+            Scenes.Build("match");
+            Program.Execute("click Flags");
+            Program.Execute("click Host");
+            Program.Execute("wait 20");
+        }
+        finally
+        {
+            Console.SetOut(output);
+        }
+        Assert.Equal(1, Flag(0).CapturedBy);
+        Assert.Equal(1, Flag(1).CapturedBy);
+        Assert.Contains("RoundOver: flags per player: 0, 2, 0, 0 | winner: Bot (1)", log.ToString());
     }
 }
